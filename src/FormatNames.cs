@@ -4,13 +4,13 @@ using System.Text.RegularExpressions;
 [System.Serializable]
 public class FormatNames : MonoBehaviour  {
 
-private string FirstNamesFemale;
-private string FirstNames;
-private string LastNames;
+[SerializeField] private string FirstNamesFemale;
+[SerializeField] private string FirstNames;
+[SerializeField] private string LastNames;
 
 public void Start (){
-		// Entries at indexes 0, 11, 22 and so on are kept; the rest are skipped. The private
-		// fields are not serialized, so these splits get null unless set elsewhere.
+		// Entries at indexes 0, 11, 22 and so on are kept; the rest are skipped. The three lists
+		// are inspector fields ([SerializeField]), comma-separated, so the scene supplies them.
 		string[] lastnames = Regex.Split(LastNames,",");
 
 		string LN = string.Empty;

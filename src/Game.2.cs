@@ -166,55 +166,6 @@ public partial class Game : MonoBehaviour {
 		}
 	}
 	
-	public virtual IEnumerator FlashPiece(GameObject Obj)
-	{
-		TrackFlashingPanel.SetActive(false);
-		TrackUnselectedPanel.SetActive(true);
-		
-		TrackObjectDelete.interactable = false;
-		TrackObjectRotate.interactable = false;
-		
-		// Find the index of the object in BuildTrackCreatedObjects
-		
-		int TrackObjectFirstIndex = 0;
-		
-		// If the object is not in the list, the index stays 0 and the first entry's CanRotate is
-		// used.
-		for (int a = 0; a < BuildTrackCreatedObjects.Count; a++)
-		{
-			if (BuildTrackCreatedObjects[a].Obj == Obj)
-			{
-				TrackObjectFirstIndex = a;
-				break;
-			}
-		}
-		
-		// Unity's bool conversion turns false once Obj is destroyed, which ends the flashing loop.
-		while ((bool)Obj == true)
-		{
-			StopFlashingPiece();
-			TrackFlashingPanel.SetActive(true);
-			TrackUnselectedPanel.SetActive(false);
-			
-			TrackObjectDelete.interactable = true;
-			TrackObjectRotate.interactable = BuildTrackCreatedObjects[TrackObjectFirstIndex].CanRotate;
-			
-			FlashingMeshes = Obj.GetComponentsInChildren(typeof(MeshRenderer));
-			FlashingHolder = Obj.transform;
-			
-			int b;
-			for (b = 0; b < FlashingMeshes.Length; b++)
-			{
-				(FlashingMeshes[b] as Renderer).enabled = !(FlashingMeshes[b] as Renderer).enabled;
-			}
-			
-			// Visibility toggles every 0.3 seconds.
-			yield return new WaitForSeconds(0.3f);
-		}
-		
-		StopFlashingPiece();
-	}
-	
 	public virtual void StopFlashingPiece()
 	{
 		TrackFlashingPanel.SetActive(false);
@@ -771,6 +722,16 @@ public partial class Game : MonoBehaviour {
 			ServerTimeUpdateAttempted = false;
 			tReceiveError = 0;
 		}
+	}
+	
+	public virtual string Ran()
+	{
+		return System.Guid.NewGuid().ToString("N");
+	}
+	
+	public virtual string Ran2()
+	{
+		return Random.Range(100000, 999999) + "";
 	}
 	
 	public virtual IEnumerator GameOver()

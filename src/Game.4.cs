@@ -72,7 +72,7 @@ public partial class Game : MonoBehaviour
     public virtual void GainedCrewUpgrade()
     {
         Saver.Set("UnlockedCrew", true);
-        StartCoroutine(CheckCrew());
+        StartCoroutine(CrewCheck());
     }
 
     public virtual void ChangeNotInCrewCategory(int Cat)
@@ -122,11 +122,11 @@ public partial class Game : MonoBehaviour
         }
         else if (Cat == 2)
         {
-            StartCoroutine(CrewBoards(0));
+            StartCoroutine(ShowBoardsSubmit(0));
         }
         else if (Cat == 3)
         {
-            StartCoroutine(CrewBoards(1));
+            StartCoroutine(ShowBoardsSubmit(1));
         }
     }
 
@@ -144,7 +144,7 @@ public partial class Game : MonoBehaviour
             {
                 if (CrewDebug)
                     print("CheckCrew(): " + Call.text);
-                if (YourCrew.Parse(Call.text))
+                if (ParseYourCrew(Call.text))
                     InCrew();
                 else
                     StartCoroutine(CrewUnfilled());
@@ -167,65 +167,6 @@ public partial class Game : MonoBehaviour
 
     public virtual void CrewAdvanceSucceeded()
     {
-    }
-
-    public virtual IEnumerator CrewUnfilled()
-    {
-        WWWForm Form = new WWWForm();
-        Form.AddField("Num", "6");
-        WWW Call = new WWW("http://evbebex.com/System/" + App.SystemName + "/CrewUnfilled.php", Form);
-        yield return Call;
-        if (string.IsNullOrEmpty(Call.error))
-        {
-            if (CrewDebug)
-                print("CrewUnfilled(): " + Call.text);
-            if (Call.text == string.Empty)
-            {
-                Menu.Popup("No available clans. Create your own!");
-                CrewSearchButton.interactable = false;
-                CrewSearchCancelButton.interactable = false;
-                CrewSearchInput.text = string.Empty;
-                CrewLoadingWheel.SetActive(false);
-                CrewOutMenu.SetActive(true);
-            }
-            else if (ParseUnfilled(Call.text))
-            {
-                CrewSearchButton.interactable = false;
-                CrewSearchCancelButton.interactable = false;
-                CrewSearchInput.text = string.Empty;
-                ListJoinableCrews(ParsedUnfilledCrew, false);
-            }
-            else CrewFormatError("0");
-        }
-        else CrewConnectionError();
-    }
-
-    public virtual IEnumerator SearchCrew()
-    {
-        CrewOutMenu.SetActive(false);
-        CrewLoadingWheel.SetActive(true);
-        CrewSearchButton.interactable = false;
-        string InviteCode = CrewSearchInput.text;
-        if (CrewDebug)
-            print("SearchCrew(): " + InviteCode);
-        WWWForm Form = new WWWForm();
-        Form.AddField("InviteCode", InviteCode);
-        WWW Call = new WWW("http://evbebex.com/System/" + App.SystemName + "/CrewSearch.php", Form);
-        yield return Call;
-        if (string.IsNullOrEmpty(Call.error))
-            if (Call.text == "0")
-            {
-                Menu.Popup(Loc.L("NoCode"));
-                CrewSearchButton.interactable = false;
-                ListJoinableCrews(UnfilledCrews, false);
-            }
-            else if (ParseUnfilled(Call.text))
-            {
-                CrewSearchButton.interactable = false;
-                ListJoinableCrews(ParsedUnfilledCrew, true);
-            }
-            else CrewFormatError("2");
-        else CrewConnectionError();
     }
 
     public virtual void SearchCrewCancel()
@@ -288,49 +229,8 @@ public partial class Game : MonoBehaviour
             }
             else
                 JoinCrewRows[i].SetActive(false);
-        StopCoroutine("ScrollCrewJoinMottos");
-        StartCoroutine("ScrollCrewJoinMottos");
-    }
-
-    public virtual IEnumerator JoinCrew(int Index)
-    {
-        StopCoroutine("ScrollCrewJoinMottos");
-        if (CrewDebug)
-            print("JoinCrew() (The selected crew's name is " + ListedCrews[Index].Name + ")");
-        CrewOutMenu.SetActive(false);
-        CrewLoadingWheel.SetActive(true);
-        WWWForm Form = new WWWForm();
-        Form.AddField("DeviceID", Settings.DeviceID);
-        string hash = Menus.Hash(Settings.DeviceID + "CREW_JOIN_SALT");
-        Form.AddField("scra", hash);
-        Form.AddField("IsSearchResult", !ViewingSearchResults ? "0" : "1");
-        Form.AddField("Index", Index);
-        WWW Call = new WWW("http://evbebex.com/System/" + App.SystemName + "/JoinCrewAndroid.php", Form);
-        yield return Call;
-        if (string.IsNullOrEmpty(Call.error))
-        {
-            if (CrewDebug)
-                print(Call.text);
-            if (Call.text == "-1")
-            {
-                Menu.Popup(Loc.L("Sorry") + ", " + Loc.L("SomeoneTookYourCrew") + ".");
-                StartCoroutine(CrewUnfilled());
-            }
-            else
-            {
-                NeedToSubtractCost = true;
-                YourCrew.Parse(Call.text);
-                Saver.Set("WeeklyRewards", 0);
-                Saver.Set("CrewID", YourCrew.ID);
-                TickerWeekly.text = "0";
-                Saver.Set("CrewMembers", YourCrew.Members.Length);
-                CrewMembers = YourCrew.Members.Length;
-                TimeSinceLastCrewButton = 60;
-                Saver.Save();
-                InCrew();
-            }
-        }
-        else CrewConnectionError();
+        StopCoroutine("ScrollCrewTops");
+        StartCoroutine("ScrollCrewTops");
     }
 
     public virtual void JoinCrewButton(int Index)
@@ -380,7 +280,7 @@ public partial class Game : MonoBehaviour
             Crew CreatedCrew = new Crew();
             if (Call.text == "-1")
                 Menu.Popup("Error. Try later.");
-            else if (CreatedCrew.Parse(Call.text))
+            else if (ParseYourCrew(Call.text))
             {
                 YourCrew = CreatedCrew;
                 YourCrew.Career = 0;
@@ -393,35 +293,6 @@ public partial class Game : MonoBehaviour
                 InCrew();
             }
             else CrewFormatError("4");
-        }
-        else CrewConnectionError();
-    }
-
-    public virtual IEnumerator CrewLeave()
-    {
-        if (CrewDebug)
-            print("CrewLeave()");
-        CrewLoadingWheel.SetActive(true);
-        CrewInMenu.SetActive(false);
-        WWWForm Form = new WWWForm();
-        Form.AddField("DeviceID", Settings.DeviceID);
-        string hash = Menus.Hash(Settings.DeviceID + "CREW_CHECK_SALT");
-        Form.AddField("scra", hash);
-        WWW Call = new WWW("http://evbebex.com/System/" + App.SystemName + "/CrewLeave.php", Form);
-        yield return Call;
-        if (string.IsNullOrEmpty(Call.error))
-        {
-            CrewChatPlayers = null;
-            CrewChatMessages = null;
-            CrewChatLastMessageID = 0;
-            Saver.Set("WeeklyRewards", 0);
-            Saver.Set("CrewID", 0);
-            TickerWeekly.text = "0";
-            Saver.Set("CrewMembers", 0);
-            CrewMembers = 0;
-            TimeSinceLastCrewButton = 60;
-            Saver.Save();
-            StartCoroutine(CheckCrew());
         }
         else CrewConnectionError();
     }
@@ -460,7 +331,7 @@ public partial class Game : MonoBehaviour
                 Menu.Popup("You are not the lord of this clan.");
             else if (Call.text == "-2")
                 Menu.Popup("Could not find player with that name in your clan.");
-            else if (YourCrew.Parse(Call.text))
+            else if (ParseYourCrew(Call.text))
                 InCrew();
             else CrewFormatError("6");
         }
@@ -471,7 +342,7 @@ public partial class Game : MonoBehaviour
 
     public virtual void CrewKickButtonEvent(int Index)
     {
-        StartCoroutine(CrewKick(Index));
+        StartCoroutine(KickCrew(Index));
     }
 
     public virtual void InCrew()
@@ -611,61 +482,6 @@ public partial class Game : MonoBehaviour
         }
         CrewMineMessage.text = "[" + Loc.L("Lord") + "] " + YourCrew.AdminName + str1 + YourCrew.Motto + str2;
         CrewMineMessage2.text = CrewMineMessage.text;
-    }
-
-    public virtual IEnumerator CheckChat()
-    {
-        yield return null;
-        if (CrewChatMenu.activeInHierarchy)
-        {
-            if (Time.realtimeSinceStartup - LastCrewChatUpdate > 20)
-            {
-                LastCrewChatUpdate = (int)Time.realtimeSinceStartup;
-	            int num;
-                WWWForm Form;
-                if (CrewChatPlayers != null)
-                {
-                    num = CrewChatLastMessageID + 1;
-                    Form = new WWWForm();
-                }
-                else
-                {
-                    num = 0;
-                    CrewChatPlayers = new List<string>();
-                    CrewChatMessages = new List<string>();
-                    Form = new WWWForm();
-                }
-
-	            Form.AddField("StartID", num);
-                Form.AddField("DeviceID", Settings.DeviceID);
-                Form.AddField("CrewID", Saver.GetInt("CrewID"));
-                string str = Menus.Hash(Settings.DeviceID + Saver.GetInt("CrewID") + "CREW_CHAT_SALT");
-                Form.AddField("scra", str);
-                WWW Call = new WWW("http://evbebex.com/System/" + App.SystemName + "/CrewChatCheckAndroid.php", Form);
-                yield return Call;
-                if (string.IsNullOrEmpty(Call.error))
-                {
-                    CrewChatLastMessageID++;
-                    if (Call.text.Length > 0)
-                        CrewShowMessages(Call.text);
-                    else
-                        StartCoroutine("ChatRefresh");
-                }
-                else CrewConnectionError();
-            }
-        }
-    }
-
-    public virtual IEnumerator ChatRefresh()
-    {
-        yield return null;
-        while (CrewChatMenu.activeInHierarchy)
-        {
-            yield return new WaitForSeconds(20f);
-            LastCrewChatUpdate = 9999;
-            StartCoroutine(CheckChat());
-            yield break;
-        }
     }
 
     public virtual IEnumerator CrewSendMessage()

@@ -24,7 +24,7 @@ public partial class Game : MonoBehaviour
 				else if (Name == "CrewJoinSearchButton") StartCoroutine(SearchCrew());
 			} else if (Menu.Begins("CrewCreate")) {
 				if (Name == "CrewCreateIcon") CrewChooseIconMenu.SetActive(true);
-				else if (Name == "CrewCreateButton") StartCoroutine(CrewCreate());
+				else if (Name == "CrewCreateButton") StartCoroutine(CreateCrew());
 			} else if (Menu.Begins("CrewIn")) {
 				if (Menu.Begins("CrewInTab")) ChangeInCrewCategory(Menu.Trim());
 			} else if (Menu.Begins("CrewMine")) {
@@ -46,7 +46,7 @@ public partial class Game : MonoBehaviour
 				// An input that is only empty or a single space is not sent. Two or more spaces
 				// still go through.
 				if (CrewChatInput.text == "" || CrewChatInput.text == " ") return;
-				StartCoroutine(CrewSendMessage()); // send Crew Message
+				StartCoroutine(CrewChatSubmit()); // send Crew Message
 			} else if (Name == "CrewMottoSubmit") StartCoroutine(CrewMottoSubmitExecute());
 		} else if (Menu.Begins("Main")) {
 			if (Name == "MainBuild") {
@@ -61,7 +61,7 @@ public partial class Game : MonoBehaviour
 				CrewMenu.SetActive(true);
 				MainMenu.SetActive(false);
 				TickerMenu.SetActive(false);
-				StartCoroutine(CheckCrew());
+				StartCoroutine(CrewCheck());
 				Tutorial(8);
 			} else if (Name == "MainUpgrade") {
 				CharacterMenu.SetActive(true);
@@ -79,12 +79,12 @@ public partial class Game : MonoBehaviour
 				PlayMenu.SetActive(false);
 				MainMenu.SetActive(true);
 			} else if (Name == "PlayRandom") {
-				// A code of "0" asks for a random track, while the typed code asks for a specific
-				// shared one. TrackFromCode records which of the two was used.
-				StartCoroutine(FakeFindMatch("0"));
+				// LoadTrackFromCode fetches the track and starts the race: a code of "0" asks for a
+				// random track, the typed code for a specific shared one. TrackFromCode records which.
+				StartCoroutine(LoadTrackFromCode("0"));
 				TrackFromCode = false;
 			} else if (Name == "PlayCode") {
-				StartCoroutine(FakeFindMatch(PlayCodeInput.text));
+				StartCoroutine(LoadTrackFromCode(PlayCodeInput.text));
 				TrackFromCode = true;
 			}
 		} else if (Menu.Begins("GameOver")) {
@@ -186,7 +186,7 @@ public partial class Game : MonoBehaviour
 				Saver.Save();
 				// Uploading is allowed only after the track has been beaten, which
 				// "TrackCleared<n>" records.
-				if (Saver.GetBoolean("TrackCleared" + VisibleSlot)) StartCoroutine(ReportTrack());
+				if (Saver.GetBoolean("TrackCleared" + VisibleSlot)) StartCoroutine(TrackPushToCloud());
 				else Menu.Popup(Loc.L("You must play and beat your track in order to upload"));
 			}
 			else if (Name == "SlotsInfoBack") {

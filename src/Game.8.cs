@@ -228,7 +228,7 @@ public partial class Game : MonoBehaviour {
 			CrewMembers = 0;
 			TimeSinceLastCrewButton = 60;
 			Saver.Save();
-			StartCoroutine(CheckCrew());
+			StartCoroutine(CrewCheck());
 		} else {
 			CrewConnectionError();
 		}
