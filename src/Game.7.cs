@@ -320,6 +320,7 @@ public partial class Game : MonoBehaviour
 					break;
 				}
 			}
+			GameOverYourRank = rank;
 			if (rank == 0)
 			{
 				GameOverResult.text = Loc.L("1st Place");

@@ -79,6 +79,8 @@ public class Menus : MonoBehaviour, IStoreListener {
 		UnityPurchasing.Initialize(this, Builder);
 		Social.localUser.Authenticate(Success => print("Game services signed in: " + Success));
 		PlayerName = Saver.Get("PlayerName");
+		// The friend code that Settings shows, made once from the device.
+		if (Saver.Get("code") == "") Saver.Set("code", Hash(Settings.DeviceID).Substring(0, 8).ToUpper());
 		StartCoroutine(LoadGame(0));
 	}
 

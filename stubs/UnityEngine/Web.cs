@@ -62,7 +62,7 @@ namespace UnityEngine
 				if (!r.IsSuccessStatusCode) errorValue = (int)r.StatusCode + " " + r.ReasonPhrase;
 			}
 			catch (Exception e) { errorValue = e is OperationCanceledException ? "Aborted" : e.Message; }
-			finally { Interlocked.Decrement(ref EngineHost.pendingRequests); done = true; }
+			finally { done = true; Interlocked.Decrement(ref EngineHost.pendingRequests); }
 		}
 
 		public void Dispose() { if (!done) cancel.Cancel(); }
