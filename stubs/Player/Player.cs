@@ -24,7 +24,7 @@ public static class Player
 			Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.Url);
 		}
 		string data = Environment.GetEnvironmentVariable("PLAYER_DATA");
-		if (string.IsNullOrEmpty(data)) data = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "ClimbyHammer");
+		if (string.IsNullOrEmpty(data)) data = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "game-player");
 		EngineHost.Echo = Environment.GetEnvironmentVariable("PLAYER_LOG") == "1";
 		EngineHost.Reset(data);
 		EngineHost.SetScreen(1280, 720, 300);
