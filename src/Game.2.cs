@@ -609,6 +609,7 @@ public partial class Game : MonoBehaviour {
 	public virtual string SecondsToBreakdown(float Seconds)
 	{
 		// For example, 75.456 seconds gives "1:15.46". Minutes are not zero-padded.
+		Seconds = Mathf.Round(Seconds * 100) / 100;
 		int Minutes = (int)Mathf.Floor(Seconds / 60);
 		int Seconds_Floor = (int)Mathf.Floor(Seconds % 60);
 		int Milliseconds = (int)(Mathf.Round(Seconds % 1 * 100));
@@ -1084,8 +1085,8 @@ public partial class Game : MonoBehaviour {
 			// the load partway.
 			Obj.transform.position = new Vector3(int.Parse(ObjectData[1]) / 100f, int.Parse(ObjectData[2]) / 100f, DistanceForBuild);
 			
-			// Rotation is stored in tenths of a degree and applied here with its sign negated.
-			Obj.transform.Rotate(new Vector3(0, 0, -float.Parse(ObjectData[3]) / 10f));
+			// Rotation is stored in tenths of a degree about the piece's own z axis, as SaveTrackData reads it.
+			Obj.transform.Rotate(new Vector3(0, 0, float.Parse(ObjectData[3]) / 10f));
 			
 			Obj.transform.localScale = new Vector3(float.Parse(ObjectData[4]) / 100f, float.Parse(ObjectData[4]) / 100f, 1);
 			

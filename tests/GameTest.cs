@@ -27,6 +27,9 @@ public abstract class GameTest : IDisposable
 	protected void Load(string data)
 	{
 		EngineHost.Reset(data);
+		// A new process starts with the menus' statics at their defaults.
+		Menus.GameMode = Menus.LastMode = 0;
+		Menus.PlayerName = "";
 		Game = Scene.Build();
 		Run("frames 60");
 	}

@@ -100,7 +100,7 @@ public static class Player
 
 	static void Settle()
 	{
-		for (int i = 0, quiet = EngineHost.PendingRequests > 0 ? 0 : 3; i < 3000 && quiet < 3; i++)
+		for (int i = 0, quiet = 0; i < 3000 && quiet < 3; i++)
 		{
 			if (EngineHost.PendingRequests > 0) Thread.Sleep(2);
 			quiet = EngineHost.PendingRequests > 0 ? 0 : quiet + 1;
