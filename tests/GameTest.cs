@@ -27,8 +27,9 @@ public abstract class GameTest : IDisposable
 	protected void Load(string data)
 	{
 		EngineHost.Reset(data);
-		// A new process starts with the menus' statics at their defaults.
+		// A new process starts with the scripts' statics at their defaults.
 		Menus.GameMode = Menus.LastMode = 0;
+		NewBehaviourScript.Imp = Vector3.zero;
 		Menus.PlayerName = "";
 		Game = Scene.Build();
 		Run("frames 60");
