@@ -16,7 +16,7 @@ public class ClanTests : GameTest
 	{
 		using var http = new HttpClient();
 		var content = new StringContent(body, Encoding.UTF8, "application/x-www-form-urlencoded");
-		return http.PostAsync(Server.Url + "/System/Climber/" + endpoint + ".php", content).Result.Content.ReadAsStringAsync().Result;
+		return http.PostAsync(Server.Url + "/System/" + App.SystemName + "/" + endpoint + ".php", content).Result.Content.ReadAsStringAsync().Result;
 	}
 
 	void CreateClan(string name, string tag)

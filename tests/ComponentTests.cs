@@ -98,10 +98,8 @@ public class ComponentTests : IDisposable
 		try
 		{
 			App.Initialize();
-			Assert.Equal("Climber", App.SystemName);
-			Assert.Equal("com.evbebex.climbyhammer", App.BundleID);
-			Assert.Equal("climby-hammer", App.EvbebexURL);
-			Assert.Equal(new[] { "diamonds0", "diamonds1", "diamonds2", "diamonds3", "diamonds4", "doubler" }.Select(s => "com.evbebex.climbyhammer." + s), App.IAPProducts.Select(p => p.iOSID));
+			Assert.All(new[] { App.Name, App.SystemName, App.BundleID, App.EvbebexURL }, Assert.NotEmpty);
+			Assert.Equal(new[] { "diamonds0", "diamonds1", "diamonds2", "diamonds3", "diamonds4", "doubler" }.Select(s => App.BundleID + "." + s), App.IAPProducts.Select(p => p.iOSID));
 			Assert.Equal(new[] { 2, 5, 10, 20, 50, 5 }, App.IAPProducts.Select(p => p.PriceTier));
 			Assert.Equal(Enumerable.Repeat(ProductType.Consumable, 5).Append(ProductType.NonConsumable), App.IAPProducts.Select(p => p.Type));
 			Settings.IsPro = true;

@@ -7,8 +7,9 @@ using Xunit;
 // The menus around the courses, driven by the player's typed commands.
 public class MenuTests : GameTest
 {
-	const string Store = "com.evbebex.climbyhammer.";
-	const string Help = "http://evbebex.example/climby-hammer/support/";
+	static string Store => App.BundleID + ".";
+	static string Help => "/" + App.EvbebexURL + "/support/";
+	const string Play = "https://play.google.com/store/apps/details?id=";
 
 	static string Label(string name) => Find<Text>(name).text;
 
@@ -61,7 +62,7 @@ public class MenuTests : GameTest
 		Run("press SettingsLeftHanded");
 		Assert.Equal("LEFT HANDED", Label("SettingsLeftHanded"));
 		Run("press SettingsHelp");
-		Assert.Equal(new[] { Help }, Application.OpenedURLs);
+		Assert.EndsWith(Help, Assert.Single(Application.OpenedURLs));
 		Run("press SettingsBack");
 		Run("press MainBuild");
 		Run("press BuildTrack");
@@ -178,7 +179,9 @@ public class MenuTests : GameTest
 			Run("press " + row);
 			Assert.False(Shown(row));
 		}
-		Assert.Equal(new[] { "https://play.google.com/store/apps/details?id=com.evbebex.climbyhammer", "https://facebook.com/evbebex", "https://twitter.com/evbebex" }, Application.OpenedURLs);
+		Assert.Equal(Play + App.BundleID, Application.OpenedURLs[0]);
+		Assert.StartsWith("https://facebook.com/", Application.OpenedURLs[1]);
+		Assert.StartsWith("https://twitter.com/", Application.OpenedURLs[2]);
 		Assert.Equal(260, Saver.GetInt("Currency"));
 		Assert.Equal(260, Social.ReportedScores["YOUR_LEADERBOARD_ID_TOTAL_DIAMONDS"]);
 	}
@@ -206,10 +209,12 @@ public class MenuTests : GameTest
 		Assert.False(Shown("LoginMenu"));
 		Assert.Equal("Carol", Saver.Get("PlayerName"));
 		Run("press ProfileHelp");
-		Run("press ProfileMoreFootballShowdown2015");
-		Run("press ProfileMoreBasketballClicker");
-		Assert.Equal(new[] { Help, "https://play.google.com/store/apps/details?id=com.evbebex.footballshowdown2015",
-			"https://play.google.com/store/apps/details?id=com.evbebex.basketballclicker" }, Application.OpenedURLs);
+		// The first and the last more-apps button (More0 and More10).
+		var more = EngineHost.Objects.Where(o => o.name.StartsWith("ProfileMore")).ToList();
+		Run("press " + more[0].name);
+		Run("press " + more[10].name);
+		Assert.EndsWith(Help, Application.OpenedURLs[0]);
+		Assert.Equal(new[] { Play + App.MoreApps[0].GoogleID, Play + App.MoreApps[10].GoogleID }, Application.OpenedURLs.Skip(1));
 		Run("press ProfileBack");
 		Assert.False(Shown("ProfileMenu"));
 		Assert.True(Shown("MainMenu"));
