@@ -9,8 +9,6 @@ using Xunit;
 
 public class ClanTests : GameTest
 {
-	static string Text(string name) => Find<Text>(name).text;
-
 	// Another player's game posting to the server.
 	string Post(string endpoint, string body)
 	{

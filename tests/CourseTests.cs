@@ -14,8 +14,6 @@ public class CourseTests : GameTest
 
 	static double Secs(string t) => int.Parse(t.Split(':')[0]) * 60 + double.Parse(t.Split(':')[1], System.Globalization.CultureInfo.InvariantCulture);
 
-	static string Text(string name) => Find<Text>(name).text;
-
 	// Screen point of a world point in the builder (orthographic size 7 at the origin on 1280x720).
 	static string Px(float x, float y) => (640 + x * 360 / 7f) + " " + (360 + y * 360 / 7f);
 

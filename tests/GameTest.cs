@@ -63,6 +63,8 @@ public abstract class GameTest : IDisposable
 	protected static T Find<T>(string name) where T : Component =>
 		EngineHost.Objects.Where(o => o.name == name).Select(o => o.GetComponent<T>()).First(c => c);
 
+	protected static string Text(string name) => Find<Text>(name).text;
+
 	protected static bool Shown(string name) => EngineHost.Objects.Any(o => o.name == name && o.activeInHierarchy);
 
 	public void Dispose()

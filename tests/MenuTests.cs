@@ -11,8 +11,6 @@ public class MenuTests : GameTest
 	static string Help => "/" + App.EvbebexURL + "/support/";
 	const string Play = "https://play.google.com/store/apps/details?id=";
 
-	static string Label(string name) => Find<Text>(name).text;
-
 	// Job 1, issue 4: the main menu; the first run asks the name (an empty one is refused), then tutorial 7; the name is kept.
 	[Fact]
 	public void FirstStartAsksNameThenTutorial()
@@ -40,15 +38,15 @@ public class MenuTests : GameTest
 		Login("Bob");
 		Run("press MainSettings");
 		Run("press SettingsLeftHanded");
-		string code = Label("SettingsFriendCode");
+		string code = Text("SettingsFriendCode");
 		Load(EngineHost.DataPath);
 		Assert.True(Shown("MainMenu"));
 		Assert.False(Shown("LoginMenu"));
 		Assert.False(Shown("PopupMenu"));
 		Assert.Equal("Bob", Menus.PlayerName);
 		Run("press MainSettings");
-		Assert.Equal("LEFT HANDED", Label("SettingsLeftHanded"));
-		Assert.Equal(code, Label("SettingsFriendCode"));
+		Assert.Equal("LEFT HANDED", Text("SettingsLeftHanded"));
+		Assert.Equal(code, Text("SettingsFriendCode"));
 	}
 
 	// Job 2: the handedness label and, in play, the joystick side; the friend code; the help link.
@@ -57,10 +55,10 @@ public class MenuTests : GameTest
 	{
 		Login();
 		Run("press MainSettings");
-		Assert.Equal("RIGHT HANDED", Label("SettingsLeftHanded"));
-		Assert.Matches("^MY FRIEND CODE: [0-9A-F]{8}$", Label("SettingsFriendCode"));
+		Assert.Equal("RIGHT HANDED", Text("SettingsLeftHanded"));
+		Assert.Matches("^MY FRIEND CODE: [0-9A-F]{8}$", Text("SettingsFriendCode"));
 		Run("press SettingsLeftHanded");
-		Assert.Equal("LEFT HANDED", Label("SettingsLeftHanded"));
+		Assert.Equal("LEFT HANDED", Text("SettingsLeftHanded"));
 		Run("press SettingsHelp");
 		Assert.EndsWith(Help, Assert.Single(Application.OpenedURLs));
 		Run("press SettingsBack");
@@ -89,11 +87,11 @@ public class MenuTests : GameTest
 		Assert.Equal(Loc.L("Tutorial9"), Answer());
 		Assert.False(Shown("CharacterCost0"));
 		Assert.False(Shown("CharacterUnlock"));
-		Assert.Equal("300", Label("CharacterCostValue2"));
-		Assert.Equal("+0%", Label("CharacterRecoveryValue"));
+		Assert.Equal("300", Text("CharacterCostValue2"));
+		Assert.Equal("+0%", Text("CharacterRecoveryValue"));
 		Run("press CharacterButton2");
 		Assert.True(Shown("CharacterUnlock"));
-		Assert.Equal("300", Label("CharacterUnlockVideoCounter"));
+		Assert.Equal("300", Text("CharacterUnlockVideoCounter"));
 		Run("press CharacterUnlock");
 		Assert.Equal("Not enough diamonds. Get more now?", Answer(true));
 		Assert.True(Shown("ShopMenu"));
@@ -108,11 +106,11 @@ public class MenuTests : GameTest
 		Assert.Null(Answer());
 		Assert.True(Saver.GetBoolean("C2"));
 		Assert.Equal(300, Saver.GetInt("Currency"));
-		Assert.Equal("300", Label("TickerCurrency"));
+		Assert.Equal("300", Text("TickerCurrency"));
 		Assert.Equal(2, Saver.GetInt("YourCharacter"));
 		Assert.False(Shown("CharacterUnlock"));
 		Assert.False(Shown("CharacterCost2"));
-		Assert.Equal("+5%", Label("CharacterRecoveryValue"));
+		Assert.Equal("+5%", Text("CharacterRecoveryValue"));
 	}
 
 	// Job 9, issue 5: a finger stroke in the drawing is saved, comes back the same from its string, and paints the face after a new start.
@@ -150,10 +148,10 @@ public class MenuTests : GameTest
 		string[] prices = { "$1.99", "$4.99", "$9.99", "$19.99", "$49.99" }, amounts = { "+200", "+600", "+2500", "+8000", "+20000" };
 		for (int i = 0; i < 5; i++)
 		{
-			Assert.Equal(prices[i], Label("ShopPrice" + i));
-			Assert.Equal(amounts[i], Label("ShopIAP" + i + "Value"));
+			Assert.Equal(prices[i], Text("ShopPrice" + i));
+			Assert.Equal(amounts[i], Text("ShopIAP" + i + "Value"));
 		}
-		Assert.Equal("$4.99", Label("ShopDoublerPrice"));
+		Assert.Equal("$4.99", Text("ShopDoublerPrice"));
 		Run("press ShopIAP0");
 		Run("frames 1");
 		Assert.Equal("Purchase failed (PaymentDeclined)", Answer());
@@ -163,7 +161,7 @@ public class MenuTests : GameTest
 		Run("frames 1");
 		Assert.Null(Answer());
 		Assert.Equal(200, Saver.GetInt("Currency"));
-		Assert.Equal("200", Label("TickerCurrency"));
+		Assert.Equal("200", Text("TickerCurrency"));
 		Assert.Equal(200, Social.ReportedScores["YOUR_LEADERBOARD_ID_TOTAL_DIAMONDS"]);
 		StoreStandIn.Paid.Add(Store + "doubler");
 		Run("press ShopRestore");
