@@ -374,4 +374,27 @@ public class CourseTests : GameTest
 		Assert.Equal("10:00.00", Game.SecondsToBreakdown(600));
 		Assert.Equal("0:13.00", Game.SecondsToBreakdown(12.996f));
 	}
+
+	// Error paths: an unknown share code, then the server gone: an upload and the clan screen end in an error popup
+	// (the clan screen's replaces its tutorial popup).
+	[Fact]
+	public void UnknownCodeAndServerDown()
+	{
+		Login();
+		Run("press MainPlay");
+		Run("type PlayCodeInput ZZZZ9999");
+		Run("press PlayCode");
+		Assert.Equal("Nothing found for that code", Answer());
+		Assert.True(Shown("PlayMenu"));
+		Assert.False(Shown("IntroMenu"));
+		Run("press PlayBack");
+		Server.Stop();
+		Saver.Set("TrackData0", DropCourse);
+		Run("send TrackPushToCloud");
+		Assert.Equal("Error. Try again later", Answer());
+		Assert.Equal("", Saver.Get("TrackCode0"));
+		Run("press MainTeam");
+		Assert.Equal("Error. Try again later.", Answer());
+		Assert.False(Shown("CrewOutMenu"));
+	}
 }

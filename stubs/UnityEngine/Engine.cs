@@ -1,7 +1,6 @@
-// Stand-in for Unity's player loop and platform services (EngineHost, Time, Input, Screen, Application, SystemInfo, Debug, PlayerPrefs).
+// Stand-in for Unity's player loop and platform services (EngineHost, Time, Input, Screen, Application, Debug, PlayerPrefs).
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -34,10 +33,9 @@ namespace UnityEngine
 			Input.current = nextTouches = new Touch[0];
 			SetScreen(1280, 720, 300);
 			Physics.Reset();
-			Application.OpenedURLs.Clear(); UI.Selectable.Selected = null;
+			Application.OpenedURLs.Clear();
 			Social.Reset();
 			Purchasing.StoreStandIn.Reset();
-			Advertisements.Advertisement.ShownPlacements.Clear();
 			Logs.Clear(); Errors.Clear();
 			Random.InitState(12345);
 			DataPath = Path.GetFullPath(dataPath);
@@ -64,11 +62,11 @@ namespace UnityEngine
 			lock (posted) { todo = posted.ToList(); posted.Clear(); }
 			foreach (var a in todo) try { a(); } catch (Exception e) { Debug.LogException(e); }
 			RunStarts();
-			fixedAccum += deltaTime * Time.timeScale;
+			fixedAccum += deltaTime;
 			while (fixedAccum >= Time.fixedDeltaTime - 1e-6f)
 			{
 				fixedAccum -= Time.fixedDeltaTime;
-				Time.inFixed = true; Time.fixedTime += Time.fixedDeltaTime;
+				Time.inFixed = true;
 				Broadcast("FixedUpdate");
 				Physics.Simulate(Time.fixedDeltaTime);
 				Coroutine.RunFixed();
@@ -128,19 +126,12 @@ namespace UnityEngine
 		public static float time { get; private set; }
 		public static float deltaTime => inFixed ? fixedDeltaTime : frameDelta;
 		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static float fixedTime { get; internal set; }
-		public static float unscaledDeltaTime { get; private set; }
-		public static float unscaledTime { get; private set; }
-		public static float realtimeSinceStartup { get; private set; }
-		public static float timeSinceLevelLoad => time;
-		public static float timeScale { get; set; } = 1;
 		public static int frameCount { get; private set; }
-		internal static void Reset() { time = fixedTime = unscaledTime = realtimeSinceStartup = frameDelta = unscaledDeltaTime = 0; frameCount = 0; fixedDeltaTime = 0.02f; timeScale = 1; inFixed = false; }
+		internal static void Reset() { time = frameDelta = 0; frameCount = 0; fixedDeltaTime = 0.02f; inFixed = false; }
 		internal static void Advance(float dt)
 		{
 			frameCount++;
-			unscaledDeltaTime = dt; unscaledTime += dt; realtimeSinceStartup += dt;
-			frameDelta = dt * timeScale; time += frameDelta;
+			frameDelta = dt; time += frameDelta;
 		}
 	}
 
@@ -162,8 +153,6 @@ namespace UnityEngine
 		internal static Touch[] current = new Touch[0];
 		public static Touch[] touches => (Touch[])current.Clone();
 		public static int touchCount => current.Length;
-		public static Touch GetTouch(int index) => current[index];
-		public static bool multiTouchEnabled { get; set; } = true;
 	}
 
 	public static class Screen
@@ -173,33 +162,13 @@ namespace UnityEngine
 		public static float dpi { get; internal set; } = 300;
 	}
 
-	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
-
-	public enum SystemLanguage
-	{
-		Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese, Finnish,
-		French, German, Greek, Hebrew, Hungarian, Icelandic = 19, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian, Norwegian,
-		Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese,
-		ChineseSimplified, ChineseTraditional, Unknown
-	}
+	public enum SystemLanguage { English }
 
 	public static class Application
 	{
 		public static readonly List<string> OpenedURLs = new List<string>();
 		public static void OpenURL(string url) { OpenedURLs.Add(url); Debug.Log("OpenURL: " + url); }
 		public static string version => "1.0";
-		public static RuntimePlatform platform => RuntimePlatform.Android;
-		public static bool isEditor => false;
-		public static bool isMobilePlatform => true;
-		public static string persistentDataPath => EngineHost.DataPath;
-		public static SystemLanguage systemLanguage => SystemLanguage.English;
-		public static int targetFrameRate { get; set; } = -1;
-	}
-
-	public static class SystemInfo
-	{
-		public static string deviceUniqueIdentifier =>
-			Convert.ToHexString(System.Security.Cryptography.MD5.HashData(Encoding.UTF8.GetBytes(EngineHost.DataPath ?? ""))).ToLowerInvariant();
 	}
 
 	public static class Debug
@@ -211,25 +180,17 @@ namespace UnityEngine
 			if (EngineHost.Echo) (kind != null ? Console.Error : Console.Out).WriteLine(kind == null ? s : kind + ": " + s);
 		}
 		public static void Log(object message) => Write(null, message?.ToString() ?? "Null");
-		public static void LogWarning(object message) => Write(null, "Warning: " + message);
 		public static void LogError(object message) => Write("Error", message?.ToString());
 		public static void LogException(Exception e) => Write("Exception", e.ToString());
 	}
 
 	public static class PlayerPrefs
 	{
-		static readonly Dictionary<string, object> prefs = new Dictionary<string, object>();
+		static readonly Dictionary<string, string> prefs = new Dictionary<string, string>();
 		static string FilePath => Path.Combine(EngineHost.DataPath, "PlayerPrefs.txt");
 
-		public static void SetInt(string key, int value) => prefs[key] = value;
-		public static void SetFloat(string key, float value) => prefs[key] = value;
 		public static void SetString(string key, string value) => prefs[key] = value ?? "";
-		public static int GetInt(string key, int defaultValue = 0) => prefs.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
-		public static float GetFloat(string key, float defaultValue = 0) => prefs.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
-		public static string GetString(string key, string defaultValue = "") => prefs.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
-		public static bool HasKey(string key) => prefs.ContainsKey(key);
-		public static void DeleteKey(string key) => prefs.Remove(key);
-		public static void DeleteAll() => prefs.Clear();
+		public static string GetString(string key, string defaultValue = "") => prefs.TryGetValue(key, out var v) ? v : defaultValue;
 
 		static string Esc(string s) => s.Replace("\\", "\\\\").Replace("\t", "\\t").Replace("\n", "\\n").Replace("\r", "\\r");
 		static string Unesc(string s)
@@ -241,11 +202,10 @@ namespace UnityEngine
 			return b.ToString();
 		}
 
-		// One line per key: type (i, f, s), key and value, tab-separated and escaped.
+		// One line per key: type (s), key and value, tab-separated and escaped.
 		public static void Save()
 		{
-			var lines = prefs.Select(p => (p.Value is int ? "i" : p.Value is float ? "f" : "s") + "\t" + Esc(p.Key) + "\t" +
-				Esc(p.Value is float f ? f.ToString("R", CultureInfo.InvariantCulture) : Convert.ToString(p.Value, CultureInfo.InvariantCulture)));
+			var lines = prefs.Select(p => "s\t" + Esc(p.Key) + "\t" + Esc(p.Value));
 			File.WriteAllLines(FilePath, lines);
 		}
 
@@ -256,9 +216,8 @@ namespace UnityEngine
 			foreach (var line in File.ReadAllLines(FilePath))
 			{
 				var p = line.Split('\t');
-				if (p.Length != 3) continue;
-				string k = Unesc(p[1]), v = Unesc(p[2]);
-				prefs[k] = p[0] == "i" ? int.Parse(v, CultureInfo.InvariantCulture) : p[0] == "f" ? float.Parse(v, CultureInfo.InvariantCulture) : (object)v;
+				if (p.Length != 3 || p[0] != "s") continue;
+				prefs[Unesc(p[1])] = Unesc(p[2]);
 			}
 		}
 	}

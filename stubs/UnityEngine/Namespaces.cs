@@ -2,8 +2,6 @@
 using System;
 using System.Collections;
 
-namespace Boo.Lang { internal class Builtins { } }
-
 namespace Boo.Lang.Runtime
 {
 	public static class RuntimeServices

@@ -10,22 +10,14 @@ using System.Runtime.CompilerServices;
 namespace UnityEngine
 {
 	public enum Space { World, Self }
-	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-	public enum HideFlags { None = 0, HideAndDontSave = 61 }
 
 	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
 
 	public class Object
 	{
 		[NonSerialized] internal string m_Name = "";
 		[NonSerialized] internal bool destroyed;
 		public virtual string name { get => m_Name; set => m_Name = value; }
-		public HideFlags hideFlags { get; set; }
-		public int GetInstanceID() => RuntimeHelpers.GetHashCode(this);
 		public override string ToString() => name + " (" + GetType().FullName + ")";
 
 		static bool IsNull(Object o) => (object)o == null || o.destroyed;
@@ -35,36 +27,20 @@ namespace UnityEngine
 		public override bool Equals(object other) => other is Object o ? this == o : other == null && IsNull(this);
 		public override int GetHashCode() => RuntimeHelpers.GetHashCode(this);
 
-		public static void Destroy(Object obj) => Destroy(obj, 0);
-		public static void Destroy(Object obj, float t) { if (!IsNull(obj)) EngineHost.destroyQueue.Add((obj, Time.time + t)); }
+		public static void Destroy(Object obj) { if (!IsNull(obj)) EngineHost.destroyQueue.Add((obj, Time.time)); }
 		public static void DestroyImmediate(Object obj) => EngineHost.DestroyNow(obj);
-		public static void DontDestroyOnLoad(Object target) { }
 
 		public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
 		public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsOfType(typeof(T)).Cast<T>().ToArray();
-		public static Object FindObjectOfType(Type type) => FindObjectsOfType(type).FirstOrDefault();
 		public static Object[] FindObjectsOfType(Type type) =>
 			EngineHost.objects.Where(g => !g.destroyed && g.activeInHierarchy).SelectMany(g => g.comps.Cast<Object>().Prepend(g))
 				.Where(type.IsInstanceOfType).ToArray();
 
 		internal virtual Object CloneAsset() => (Object)MemberwiseClone();
 
-		public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, false);
-		public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, parent, false);
-		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Clone(original, parent, worldPositionStays);
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => Instantiate(original, position, rotation, null);
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-		{
-			var o = (T)Clone(original, parent, false);
-			Transform t = o is GameObject g ? g.transform : (o as Component)?.transform;
-			if (t != null) { t.position = position; t.rotation = rotation; }
-			return o;
-		}
-		public static Object Instantiate(Object original) => Clone(original, null, false);
-		public static Object Instantiate(Object original, Transform parent) => Clone(original, parent, false);
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Instantiate<Object>(original, position, rotation, null);
+		public static T Instantiate<T>(T original) where T : Object => (T)Clone(original);
 
-		static Object Clone(Object original, Transform parent, bool worldStays)
+		static Object Clone(Object original)
 		{
 			if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
 			GameObject src = original as GameObject ?? (original as Component)?.gameObject;
@@ -74,7 +50,6 @@ namespace UnityEngine
 			GameObject root = CloneTree(src, null, map, pairs);
 			root.name = src.name + "(Clone)";
 			foreach (var (s, d) in pairs) CopyFields(s, d, map, 0);
-			if (parent != null) root.transform.SetParent(parent, worldStays);
 			if (root.activeInHierarchy) root.AwakeTree();
 			return (Object)map[original];
 		}
@@ -138,7 +113,6 @@ namespace UnityEngine
 		public string tag = "Untagged";
 		public int layer;
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, false) { }
 		public GameObject(string name, params Type[] components) : this(name, Array.IndexOf(components, typeof(RectTransform)) >= 0)
 		{
@@ -156,7 +130,6 @@ namespace UnityEngine
 		public GameObject gameObject => this;
 		public bool activeSelf => activeSelfField;
 		public bool activeInHierarchy => !destroyed && !isPrefab && activeSelfField && (transform.parentT == null || transform.parentT.gameObject.activeInHierarchy);
-		public bool CompareTag(string t) => tag == t;
 
 		public void SetActive(bool value)
 		{
@@ -207,31 +180,17 @@ namespace UnityEngine
 
 		public Component GetComponent(Type type) => comps.FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c));
 		public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
-		public Component GetComponent(string type) => comps.FirstOrDefault(c => !c.destroyed && c.GetType().Name == type);
 		public Component[] GetComponents(Type type) => comps.Where(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray();
-		public T[] GetComponents<T>() => GetComponents(typeof(T)).Cast<T>().ToArray();
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) =>
 			Tree().Where(g => includeInactive || g.activeInHierarchy).SelectMany(g => g.GetComponents(type)).ToArray();
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray();
 		public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
-		public Component GetComponentInChildren(Type type, bool includeInactive = false) => GetComponentsInChildren(type, includeInactive).FirstOrDefault();
 
-		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+		public void SendMessage(string methodName, object value = null)
 		{
 			bool any = false;
 			foreach (var b in comps.OfType<MonoBehaviour>().ToList()) any |= b.Message(methodName, value);
-			if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-
-		public static GameObject Find(string name)
-		{
-			int i = name.IndexOf('/');
-			foreach (var g in EngineHost.objects.Where(g => !g.destroyed && g.activeInHierarchy))
-			{
-				if (i < 0 && g.name == name) return g;
-				if (i >= 0 && g.transform.parentT == null && g.name == name.Substring(0, i) && g.transform.Find(name.Substring(i + 1)) is Transform t && t.gameObject.activeInHierarchy) return t.gameObject;
-			}
-			return null;
+			if (!any) Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
 	}
 
@@ -240,19 +199,13 @@ namespace UnityEngine
 		[NonSerialized] internal GameObject go;
 		public GameObject gameObject => go;
 		public Transform transform => go.transform;
-		public string tag { get => go.tag; set => go.tag = value; }
 		public override string name { get => go.name; set => go.name = value; }
 		public bool CompareTag(string t) => go.tag == t;
 		public Component GetComponent(Type type) => go.GetComponent(type);
 		public T GetComponent<T>() => go.GetComponent<T>();
-		public Component GetComponent(string type) => go.GetComponent(type);
-		public Component[] GetComponents(Type type) => go.GetComponents(type);
-		public T[] GetComponents<T>() => go.GetComponents<T>();
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => go.GetComponentsInChildren(type, includeInactive);
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
 		public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
-		public Component GetComponentInChildren(Type type, bool includeInactive = false) => go.GetComponentInChildren(type, includeInactive);
-		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => go.SendMessage(methodName, value, options);
+		public void SendMessage(string methodName, object value = null) => go.SendMessage(methodName, value);
 	}
 
 	public class Behaviour : Component
@@ -310,22 +263,12 @@ namespace UnityEngine
 			return r is IEnumerator e ? Coroutine.Start(this, e, methodName) : null;
 		}
 		public void StopCoroutine(string methodName) { foreach (var c in Coroutine.All(this).Where(c => c.methodName == methodName)) c.Stop(); }
-		public void StopCoroutine(IEnumerator routine) { foreach (var c in Coroutine.All(this).Where(c => c.routine == routine)) c.Stop(); }
-		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.Stop(); }
 		public void StopAllCoroutines() { foreach (var c in Coroutine.All(this)) c.Stop(); }
 	}
 
 	public class YieldInstruction { }
 	public sealed class WaitForSeconds : YieldInstruction { internal float seconds; public WaitForSeconds(float seconds) { this.seconds = seconds; } }
 	public sealed class WaitForFixedUpdate : YieldInstruction { }
-	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public abstract class CustomYieldInstruction : IEnumerator
-	{
-		public abstract bool keepWaiting { get; }
-		public object Current => null;
-		public bool MoveNext() => keepWaiting;
-		public void Reset() { }
-	}
 
 	public sealed class Coroutine : YieldInstruction
 	{
@@ -418,15 +361,12 @@ namespace UnityEngine
 		public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
 		public Vector3 lossyScale => parentT == null ? ls : Vector3.Scale(parentT.lossyScale, ls);
 		public Vector3 forward => rotation * Vector3.forward;
-		public Vector3 up => rotation * Vector3.up;
-		public Vector3 right => rotation * Vector3.right;
 
 		public Vector3 TransformPoint(Vector3 p)
 		{
 			var v = lp + lr * Vector3.Scale(ls, p);
 			return parentT == null ? v : parentT.TransformPoint(v);
 		}
-		public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
 		public Vector3 InverseTransformPoint(Vector3 p)
 		{
 			if (parentT != null) p = parentT.InverseTransformPoint(p);
@@ -435,19 +375,15 @@ namespace UnityEngine
 		}
 		static float Div(float a, float b) => b == 0 ? 0 : a / b;
 		public Vector3 TransformDirection(Vector3 d) => rotation * d;
-		public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
 
 		public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
 		{
 			var q = Quaternion.Euler(eulers);
 			if (relativeTo == Space.Self) lr = lr * q; else rotation = q * rotation;
 		}
-		public void Rotate(float x, float y, float z, Space relativeTo = Space.Self) => Rotate(new Vector3(x, y, z), relativeTo);
 		public void Translate(Vector3 t, Space relativeTo = Space.Self) => position += relativeTo == Space.Self ? TransformDirection(t) : t;
-		public void Translate(float x, float y, float z, Space relativeTo = Space.Self) => Translate(new Vector3(x, y, z), relativeTo);
 
 		public Transform parent { get => parentT; set => SetParent(value, true); }
-		public Transform root => parentT == null ? this : parentT.root;
 		public int childCount => children.Count;
 		public Transform GetChild(int index) => children[index];
 		public bool IsChildOf(Transform p) => ReferenceEquals(this, p) || parentT != null && parentT.IsChildOf(p);

@@ -6,41 +6,30 @@ using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
-	public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
+	public enum ForceMode { Impulse = 1 }
 
 	public class Rigidbody : Component
 	{
-		public float mass = 1, drag = 0, angularDrag = 0.05f;
-		public bool isKinematic, useGravity = true;
-		[NonSerialized] Vector3 v, av, accel;
+		public float mass = 1, drag = 0;
+		public bool isKinematic;
+		[NonSerialized] Vector3 v, av;
 		public Vector3 velocity { get => v; set => v = value; }
 		public Vector3 angularVelocity { get => av; set => av = value; }
 		public Vector3 position { get => transform.position; set => transform.position = value; }
 		public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
 		public void MovePosition(Vector3 p) => position = p;
-		public void MoveRotation(Quaternion q) => rotation = q;
-		public void AddForce(float x, float y, float z, ForceMode mode = ForceMode.Force) => AddForce(new Vector3(x, y, z), mode);
-		public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
+		public void AddForce(Vector3 force, ForceMode mode)
 		{
 			if (isKinematic) return;
-			switch (mode)
-			{
-				case ForceMode.Force: accel += force / mass; break;
-				case ForceMode.Acceleration: accel += force; break;
-				case ForceMode.Impulse: v += force / mass; break;
-				case ForceMode.VelocityChange: v += force; break;
-			}
+			v += force / mass;
 		}
 
 		internal void Integrate(float dt)
 		{
-			if (isKinematic) { accel = Vector3.zero; return; }
-			if (useGravity) v += Physics.gravity * dt;
-			v += accel * dt; accel = Vector3.zero;
+			if (isKinematic) return;
+			v += Physics.gravity * dt;
 			v *= 1f / (1f + drag * dt);
-			av *= 1f / (1f + angularDrag * dt);
 			position += v * dt;
-			if (av.sqrMagnitude > 0) rotation = Quaternion.AngleAxis(av.magnitude * Mathf.Rad2Deg * dt, av) * rotation;
 		}
 	}
 
@@ -81,17 +70,6 @@ namespace UnityEngine
 		}
 	}
 
-	public class CapsuleCollider : Collider
-	{
-		public Vector3 center;
-		public float radius = 0.5f, height = 2;
-		public int direction = 1;
-		public override Bounds bounds
-		{
-			get { var s = Vector3.one * radius * 2; s[direction] = Math.Max(height, radius * 2); return WorldBox(transform, center, s); }
-		}
-	}
-
 	public class Joint2D : Behaviour { }
 	public class HingeJoint2D : Joint2D { }
 
@@ -99,8 +77,6 @@ namespace UnityEngine
 	{
 		public Collider collider { get; internal set; }
 		public GameObject gameObject => collider.gameObject;
-		public Transform transform => collider.transform;
-		public Rigidbody rigidbody => collider.attachedRigidbody;
 		public Vector3 relativeVelocity { get; internal set; }
 		public Vector3 impulse { get; internal set; }
 	}
@@ -108,11 +84,6 @@ namespace UnityEngine
 	public struct RaycastHit
 	{
 		public Collider collider { get; internal set; }
-		public Vector3 point { get; internal set; }
-		public Vector3 normal { get; internal set; }
-		public float distance { get; internal set; }
-		public Transform transform => collider?.transform;
-		public Rigidbody rigidbody => collider?.attachedRigidbody;
 	}
 
 	public static class Physics
@@ -207,10 +178,7 @@ namespace UnityEngine
 			foreach (var e in events) e();
 		}
 
-		public static bool Raycast(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) => Raycast(ray, out _, maxDistance, layerMask);
-		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) => Raycast(new Ray(origin, direction), out _, maxDistance, layerMask);
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) => Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask);
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask = DefaultRaycastLayers)
 		{
 			hitInfo = default;
 			float best = maxDistance;
@@ -233,8 +201,7 @@ namespace UnityEngine
 				}
 				if (miss || axis < 0 || tmin > best) continue;
 				best = tmin; found = true;
-				var n = Vector3.zero; n[axis] = -Math.Sign(ray.direction[axis]);
-				hitInfo = new RaycastHit { collider = c, point = ray.GetPoint(tmin), normal = n, distance = tmin };
+				hitInfo = new RaycastHit { collider = c };
 			}
 			return found;
 		}

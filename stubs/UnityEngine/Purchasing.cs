@@ -5,10 +5,10 @@ using System.Linq;
 
 namespace UnityEngine.Purchasing
 {
-	public enum ProductType { Consumable, NonConsumable, Subscription }
-	public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
-	public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
-	public enum PurchaseProcessingResult { Complete, Pending }
+	public enum ProductType { Consumable, NonConsumable }
+	public enum InitializationFailureReason { }
+	public enum PurchaseFailureReason { PaymentDeclined }
+	public enum PurchaseProcessingResult { Complete }
 
 	public interface IPurchasingModule { }
 	public interface IStoreExtension { }
@@ -19,14 +19,11 @@ namespace UnityEngine.Purchasing
 	{
 		ProductCollection products { get; }
 		void InitiatePurchase(string productId);
-		void InitiatePurchase(Product product);
-		void ConfirmPendingPurchase(Product product);
 	}
 
 	public interface IStoreListener
 	{
 		void OnInitialized(IStoreController controller, IExtensionProvider extensions);
-		void OnInitializeFailed(InitializationFailureReason error);
 		PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e);
 		void OnPurchaseFailed(Product i, PurchaseFailureReason p);
 	}
@@ -34,7 +31,6 @@ namespace UnityEngine.Purchasing
 	public class ProductDefinition
 	{
 		public string id { get; }
-		public string storeSpecificId => id;
 		public ProductType type { get; }
 		public ProductDefinition(string id, ProductType type) { this.id = id; this.type = type; }
 	}
@@ -42,26 +38,18 @@ namespace UnityEngine.Purchasing
 	public class ProductMetadata
 	{
 		public string localizedPriceString { get; internal set; }
-		public string localizedTitle { get; internal set; } = "";
-		public string localizedDescription { get; internal set; } = "";
-		public string isoCurrencyCode { get; internal set; } = "USD";
 	}
 
 	public class Product
 	{
 		public ProductDefinition definition { get; internal set; }
 		public ProductMetadata metadata { get; internal set; }
-		public bool availableToPurchase => true;
-		public bool hasReceipt { get; internal set; }
-		public string transactionID { get; internal set; }
-		public string receipt { get; internal set; }
 	}
 
 	public class ProductCollection
 	{
 		internal readonly List<Product> list = new List<Product>();
 		public Product WithID(string id) => list.FirstOrDefault(p => p.definition.id == id);
-		public Product[] all => list.ToArray();
 	}
 
 	public class PurchaseEventArgs
@@ -78,7 +66,6 @@ namespace UnityEngine.Purchasing
 	public class ConfigurationBuilder
 	{
 		internal readonly List<ProductDefinition> defs = new List<ProductDefinition>();
-		public HashSet<ProductDefinition> products => new HashSet<ProductDefinition>(defs);
 		public static ConfigurationBuilder Instance(IPurchasingModule first, params IPurchasingModule[] rest) => new ConfigurationBuilder();
 		public ConfigurationBuilder AddProduct(string id, ProductType type)
 		{
@@ -113,7 +100,6 @@ namespace UnityEngine.Purchasing
 
 		public ProductCollection products { get; } = new ProductCollection();
 		public T GetExtension<T>() where T : IStoreExtension => (T)(object)this;
-		public void ConfirmPendingPurchase(Product product) { }
 		public void InitiatePurchase(string productId) => InitiatePurchase(products.WithID(productId));
 		public void InitiatePurchase(Product product)
 		{
@@ -122,7 +108,6 @@ namespace UnityEngine.Purchasing
 			EngineHost.Post(() =>
 			{
 				if (!Paid.Contains(product.definition.id)) { listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined); return; }
-				product.hasReceipt = true; product.transactionID = Guid.NewGuid().ToString("N");
 				listener.ProcessPurchase(new PurchaseEventArgs(product));
 			});
 		}

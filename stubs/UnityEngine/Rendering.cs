@@ -8,8 +8,7 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		public bool orthographic;
-		public float orthographicSize = 5, fieldOfView = 60, nearClipPlane = 0.3f, farClipPlane = 1000, depth;
-		public Color backgroundColor = Color.black;
+		public float orthographicSize = 5, fieldOfView = 60, nearClipPlane = 0.3f, farClipPlane = 1000;
 
 		public static Camera main
 		{
@@ -20,8 +19,6 @@ namespace UnityEngine
 			}
 		}
 		public float aspect => (float)Screen.width / Screen.height;
-		public int pixelWidth => Screen.width;
-		public int pixelHeight => Screen.height;
 
 		float HalfHeight(float depth) => orthographic ? orthographicSize : depth * (float)Math.Tan(fieldOfView * Mathf.Deg2Rad / 2);
 
@@ -98,91 +95,59 @@ namespace UnityEngine
 		public Shader shader;
 		public Color color = Color.white;
 		public Texture mainTexture;
-		public Vector2 mainTextureOffset, mainTextureScale = Vector2.one;
+		public Vector2 mainTextureOffset;
 		public Material(Shader shader) { this.shader = shader; }
 		public Material(Material source)
 		{
 			name = source.name; shader = source.shader; color = source.color; mainTexture = source.mainTexture;
-			mainTextureOffset = source.mainTextureOffset; mainTextureScale = source.mainTextureScale;
+			mainTextureOffset = source.mainTextureOffset;
 		}
 		internal override Object CloneAsset() => new Material(this);
 	}
 
-	public enum FilterMode { Point, Bilinear, Trilinear }
-	public enum TextureWrapMode { Repeat, Clamp }
-	public enum TextureFormat { Alpha8 = 1, ARGB32 = 5, RGB24 = 3, RGBA32 = 4 }
-
-	public class Texture : Object
-	{
-		public virtual int width { get; set; }
-		public virtual int height { get; set; }
-		public FilterMode filterMode = FilterMode.Bilinear;
-		public TextureWrapMode wrapMode;
-	}
+	public class Texture : Object { }
 
 	public class Texture2D : Texture
 	{
 		Color[] pixels;
 		readonly int w, h;
-		public TextureFormat format { get; }
-		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
-		public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
+		public Texture2D(int width, int height)
 		{
-			w = width; h = height; format = textureFormat;
+			w = width; h = height;
 			pixels = new Color[w * h];
 		}
-		public override int width { get => w; set { } }
-		public override int height { get => h; set { } }
 		public Color GetPixel(int x, int y) => pixels[Mathf.Clamp(y, 0, h - 1) * w + Mathf.Clamp(x, 0, w - 1)];
-		public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < w && y < h) pixels[y * w + x] = c; }
 		public Color[] GetPixels() => (Color[])pixels.Clone();
 		public void SetPixels(Color[] colors) => Array.Copy(colors, pixels, Math.Min(colors.Length, pixels.Length));
 		public void Apply(bool updateMipmaps = true, bool makeNoLongerReadable = false) { }
 		internal override Object CloneAsset() { var t = (Texture2D)MemberwiseClone(); t.pixels = GetPixels(); return t; }
 	}
 
-	public class Sprite : Object
-	{
-		public Texture2D texture { get; private set; }
-		public Rect rect { get; private set; }
-		public Vector2 pivot { get; private set; }
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100) =>
-			new Sprite { texture = texture, rect = rect, pivot = pivot };
-	}
+	public class Sprite : Object { }
 
-	public class AudioClip : Object
-	{
-		public float length;
-		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
-			new AudioClip { name = name, length = (float)lengthSamples / frequency };
-	}
+	public class AudioClip : Object { }
 
 	public class AudioSource : Behaviour
 	{
 		public AudioClip clip;
 		public float volume = 1, pitch = 1;
-		public bool loop, mute, playOnAwake = true;
 		[NonSerialized] public readonly List<AudioClip> PlayedClips = new List<AudioClip>();
-		public bool isPlaying { get; private set; }
-		public void Play() { if (clip != null) { PlayedClips.Add(clip); isPlaying = true; } }
-		public void Stop() => isPlaying = false;
-		public void Pause() => isPlaying = false;
+		public void Play() { if (clip != null) PlayedClips.Add(clip); }
+		public void Stop() { }
 		public void PlayOneShot(AudioClip clip, float volumeScale = 1) { if (clip != null) PlayedClips.Add(clip); }
 	}
 
 	public class RuntimeAnimatorController : Object { }
 
-	public enum AvatarIKGoal { LeftFoot, RightFoot, LeftHand, RightHand }
+	public enum AvatarIKGoal { LeftHand, RightHand }
 
 	public class Animator : Behaviour
 	{
 		public RuntimeAnimatorController runtimeAnimatorController;
 		public bool applyRootMotion;
-		public float speed = 1;
 		[NonSerialized] readonly Vector3[] ikPos = new Vector3[4];
 		[NonSerialized] readonly Quaternion[] ikRot = new Quaternion[4];
 		[NonSerialized] readonly float[] ikPosW = new float[4], ikRotW = new float[4];
-		public string CurrentState { get; private set; }
 		public float LookAtWeight { get; private set; }
 		public Vector3 LookAtPosition { get; private set; }
 
@@ -192,8 +157,7 @@ namespace UnityEngine
 			foreach (char c in name) h = (h ^ c) * 16777619;
 			return (int)h;
 		}
-		public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) => CurrentState = stateName;
-		public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity) => CurrentState = stateNameHash.ToString();
+		public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) { }
 		public void SetIKPosition(AvatarIKGoal goal, Vector3 goalPosition) => ikPos[(int)goal] = goalPosition;
 		public void SetIKRotation(AvatarIKGoal goal, Quaternion goalRotation) => ikRot[(int)goal] = goalRotation;
 		public void SetIKPositionWeight(AvatarIKGoal goal, float value) => ikPosW[(int)goal] = value;

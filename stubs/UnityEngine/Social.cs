@@ -5,16 +5,9 @@ using UnityEngine.SocialPlatforms;
 
 namespace UnityEngine.SocialPlatforms
 {
-	public interface IUserProfile
-	{
-		string userName { get; }
-		string id { get; }
-	}
-
-	public interface ILocalUser : IUserProfile
+	public interface ILocalUser
 	{
 		void Authenticate(Action<bool> callback);
-		bool authenticated { get; }
 	}
 }
 
@@ -24,10 +17,7 @@ namespace UnityEngine
 	{
 		class LocalUser : ILocalUser
 		{
-			public string userName => "LocalUser";
-			public string id => "local";
-			public bool authenticated { get; private set; }
-			public void Authenticate(Action<bool> callback) => EngineHost.Post(() => { authenticated = true; callback?.Invoke(true); });
+			public void Authenticate(Action<bool> callback) => EngineHost.Post(() => callback?.Invoke(true));
 		}
 
 		static LocalUser user = new LocalUser();

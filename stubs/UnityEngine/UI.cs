@@ -13,8 +13,6 @@ namespace UnityEngine.Events
 	{
 		readonly List<UnityAction> calls = new List<UnityAction>();
 		public void AddListener(UnityAction call) => calls.Add(call);
-		public void RemoveListener(UnityAction call) => calls.Remove(call);
-		public void RemoveAllListeners() => calls.Clear();
 		public void Invoke() { foreach (var c in calls.ToArray()) c(); }
 	}
 
@@ -22,8 +20,6 @@ namespace UnityEngine.Events
 	{
 		readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
 		public void AddListener(UnityAction<T0> call) => calls.Add(call);
-		public void RemoveListener(UnityAction<T0> call) => calls.Remove(call);
-		public void RemoveAllListeners() => calls.Clear();
 		public void Invoke(T0 arg0) { foreach (var c in calls.ToArray()) c(arg0); }
 	}
 }
@@ -41,7 +37,6 @@ namespace UnityEngine.UI
 	public class Graphic : UIBehaviour
 	{
 		public Color color = Color.white;
-		public bool raycastTarget = true;
 		public RectTransform rectTransform => (RectTransform)transform;
 	}
 
@@ -58,18 +53,11 @@ namespace UnityEngine.UI
 		public Sprite sprite;
 	}
 
-	public class RawImage : MaskableGraphic
-	{
-		public Texture texture;
-	}
-
 	public class Selectable : UIBehaviour
 	{
 		public bool interactable = true;
-		public Graphic targetGraphic;
-		public Image image { get => targetGraphic as Image ?? GetComponent<Image>(); set => targetGraphic = value; }
-		public static Selectable Selected { get; internal set; }
-		public virtual void Select() => Selected = this;
+		public Image image => GetComponent<Image>();
+		public virtual void Select() { }
 	}
 
 	public class Button : Selectable
@@ -88,10 +76,7 @@ namespace UnityEngine.UI
 	public class InputField : Selectable
 	{
 		public class OnChangeEvent : UnityEvent<string> { }
-		public class SubmitEvent : UnityEvent<string> { }
 		public OnChangeEvent onValueChanged = new OnChangeEvent();
-		public SubmitEvent onEndEdit = new SubmitEvent();
-		public int characterLimit;
 		[SerializeField] string m_Text = "";
 		public string text
 		{
@@ -99,13 +84,11 @@ namespace UnityEngine.UI
 			set
 			{
 				value ??= "";
-				if (characterLimit > 0 && value.Length > characterLimit) value = value.Substring(0, characterLimit);
 				if (m_Text == value) return;
 				m_Text = value;
 				onValueChanged.Invoke(value);
 			}
 		}
-		public bool isFocused => ReferenceEquals(Selected, this);
 	}
 
 	public class Toggle : Selectable
@@ -122,9 +105,6 @@ namespace UnityEngine.UI
 
 	public class ScrollRect : UIBehaviour
 	{
-		public RectTransform content;
 		public Vector2 normalizedPosition;
-		public float horizontalNormalizedPosition { get => normalizedPosition.x; set => normalizedPosition.x = value; }
-		public float verticalNormalizedPosition { get => normalizedPosition.y; set => normalizedPosition.y = value; }
 	}
 }

@@ -15,7 +15,6 @@ namespace UnityEngine
 		readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
 		public void AddField(string fieldName, string value) => fields.Add(new KeyValuePair<string, string>(fieldName, value ?? ""));
 		public void AddField(string fieldName, int i) => AddField(fieldName, i.ToString());
-		public Dictionary<string, string> headers => new Dictionary<string, string> { ["Content-Type"] = "application/x-www-form-urlencoded" };
 		public byte[] data => Encoding.UTF8.GetBytes(string.Join("&", fields.Select(f => WWW.EscapeURL(f.Key) + "=" + WWW.EscapeURL(f.Value))));
 	}
 
@@ -24,20 +23,15 @@ namespace UnityEngine
 		static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
 		volatile bool done;
 		string textValue = "", errorValue;
-		byte[] bytesValue = new byte[0];
 		readonly CancellationTokenSource cancel = new CancellationTokenSource();
 
-		public string url { get; }
 		public bool isDone => done;
 		public string text => done ? textValue : "";
-		public byte[] bytes => done ? bytesValue : new byte[0];
 		public string error => done ? errorValue : null;
 
-		public WWW(string url) : this(url, (byte[])null) { }
 		public WWW(string url, WWWForm form) : this(url, form.data) { }
 		public WWW(string url, byte[] postData)
 		{
-			this.url = url;
 			string server = Environment.GetEnvironmentVariable("GAME_SERVER_URL");
 			if (string.IsNullOrEmpty(server)) { errorValue = "Cannot resolve destination host"; done = true; return; }
 			string target = server.TrimEnd('/') + (Uri.TryCreate(url, UriKind.Absolute, out var u) ? u.PathAndQuery : "/" + url.TrimStart('/'));
@@ -49,16 +43,10 @@ namespace UnityEngine
 		{
 			try
 			{
-				HttpResponseMessage r;
-				if (postData == null) r = await client.GetAsync(target, cancel.Token);
-				else
-				{
-					var content = new ByteArrayContent(postData);
-					content.Headers.TryAddWithoutValidation("Content-Type", "application/x-www-form-urlencoded");
-					r = await client.PostAsync(target, content, cancel.Token);
-				}
-				bytesValue = await r.Content.ReadAsByteArrayAsync();
-				textValue = Encoding.UTF8.GetString(bytesValue);
+				var content = new ByteArrayContent(postData);
+				content.Headers.TryAddWithoutValidation("Content-Type", "application/x-www-form-urlencoded");
+				var r = await client.PostAsync(target, content, cancel.Token);
+				textValue = Encoding.UTF8.GetString(await r.Content.ReadAsByteArrayAsync());
 				if (!r.IsSuccessStatusCode) errorValue = (int)r.StatusCode + " " + r.ReasonPhrase;
 			}
 			catch (Exception e) { errorValue = e is OperationCanceledException ? "Aborted" : e.Message; }
@@ -68,6 +56,5 @@ namespace UnityEngine
 		public void Dispose() { if (!done) cancel.Cancel(); }
 
 		public static string EscapeURL(string s) => HttpUtility.UrlEncode(s ?? "", Encoding.UTF8);
-		public static string UnEscapeURL(string s) => HttpUtility.UrlDecode(s ?? "", Encoding.UTF8);
 	}
 }
