@@ -119,6 +119,7 @@ public class CourseTests : GameTest
 		GameObject piece = Game.BuildTrackCreatedObjects[2].Obj;
 		Assert.Equal(piece, Game.FlashingHolder);
 		Run("press TrackFlashingConfirm");
+		Answer();
 		Assert.Null(Game.FlashingHolder);
 		Assert.False(Shown("TrackFlashingPanel"));
 
@@ -181,6 +182,7 @@ public class CourseTests : GameTest
 		OpenSlot(0);
 		Answer();
 		Tap(6, 4);
+		Answer();
 		Drag(6, 4, -3, 4);
 		Run("press TrackBack");
 		Assert.Equal("Start and end positions are too close together", Answer());
@@ -189,6 +191,7 @@ public class CourseTests : GameTest
 
 		Drag(-3, 4, 0, -3);
 		Run("press TrackFlashingConfirm");
+		Answer();
 		Run("press TrackObject");
 		Run("press TrackObjectsIcon2");
 		Answer();

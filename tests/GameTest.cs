@@ -48,6 +48,7 @@ public abstract class GameTest : IDisposable
 	{
 		string r = Player.Run(line);
 		Assert.DoesNotContain("error(s)", r);
+		Assert.DoesNotContain("no active", r);
 		return r;
 	}
 

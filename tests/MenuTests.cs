@@ -65,6 +65,7 @@ public class MenuTests : GameTest
 		Run("press MainBuild");
 		Run("press BuildTrack");
 		Run("press SlotsSlot0");
+		Answer();
 		Run("press TrackBack");
 		Run("press SlotsInfoPlay");
 		Run("frames 60");

@@ -129,7 +129,12 @@ public static class Player
 		Settle();
 	}
 
-	static List<GameObject> Active(string name) => EngineHost.Objects.Where(g => g.name == name && g.activeInHierarchy).ToList();
+	// The active objects of that name that the event system can reach: an open popup, loading or login menu covers the rest of the screen.
+	static List<GameObject> Active(string name)
+	{
+		var modal = new[] { Menus.PopupMenu, Menus.LoadingMenu, Menus.LoginMenu }.FirstOrDefault(m => m.activeInHierarchy);
+		return EngineHost.Objects.Where(g => g.name == name && g.activeInHierarchy && (!modal || g.transform.IsChildOf(modal.transform))).ToList();
+	}
 
 	// Clicks the index-th active Button named so (a Toggle flips), as the event system would, then a frame handles it.
 	static string Press(string name, int index)
