@@ -10,9 +10,8 @@ public static class Settings {
 	public static string OS = "Android";
 	public static string Language = "English";
 
-	// Screen.dpi is 0 when the device does not report it.
 	public static float DPI {
-		get { return Screen.dpi > 0 ? Screen.dpi : 160; }
+		get { return Screen.dpi; }
 	}
 
 	// Made on first use and kept in the saved values, so a new save file is a new device.
