@@ -259,8 +259,12 @@ public partial class Game : MonoBehaviour
 				ReturnToMain();
 			}
 		} else if (Menu.Begins("InGame")) {
-			if (Name == "InGamePause") PauseMenu.SetActive(true);
+			if (Name == "InGamePause") {
+				PauseMenu.SetActive(true);
+				Time.timeScale = 0;
+			}
 		} else if (Menu.Begins("Pause")) {
+			Time.timeScale = 1;
 			if (Name == "PauseResume") PauseMenu.SetActive(false);
 			else if (Name == "PauseRestart") {
 				TrackRestart = true;

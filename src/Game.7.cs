@@ -7,8 +7,9 @@ public partial class Game : MonoBehaviour
 {
 	public IEnumerator StartGame(int mode)
 	{
-		// The ticker starts on every call, including the return to menu with mode 0.
-		StartCoroutine(Tick());
+		// The ticker is restarted on every call, including the return to menu with mode 0, so one runs.
+		StopCoroutine("Tick");
+		StartCoroutine("Tick");
 		if (CharParams != null)
 		{
 			for (int i = 0; i < CharParams.Length; i++)
@@ -124,6 +125,8 @@ public partial class Game : MonoBehaviour
 		transform.eulerAngles = Vector3.zero;
 		Torso.gameObject.SetActive(true);
 		Torso.MovePosition(new Vector3(TrackStartPos.x, TrackStartPos.y, Torso.position.z));
+		Torso.angularVelocity = Vector3.zero;
+		Torso.velocity = Vector2.zero;
 		Hammer.gameObject.SetActive(true);
 		Hammer.MovePosition(new Vector3(TrackStartPos.x, TrackStartPos.y, Hammer.position.z));
 		GenerateCharacter(0, Saver.GetInt("YourCharacter"), Saver.Get("flag_Draw"), 0);
@@ -172,6 +175,7 @@ public partial class Game : MonoBehaviour
 			StartCoroutine(Game.Menu.Fade(0, 1f));
 		}
 		MatchTime = 0;
+		Activity = 0;
 		InGameMenu.SetActive(true);
 		if (TutorialPlaythrough)
 		{
@@ -384,9 +388,9 @@ public partial class Game : MonoBehaviour
 			{
 				currencyPieces[1] = 1;
 			}
-			// The character bonus applies only to the activity share, never to the crew bonus in
-			// piece 1.
-			currencyPieces[2] = (int)Mathf.Ceil(currencyPieces[0] * 1f * CharacterBonus());
+			// The character bonus's excess applies only to the activity share, never to the crew bonus
+			// in piece 1.
+			currencyPieces[2] = (int)Mathf.Ceil(currencyPieces[0] * 1f * (CharacterBonus() - 1));
 			// Players without a crew earn no weekly points, and the medal info is shown instead.
 			if (Saver.GetInt("CrewID") == 0)
 			{
@@ -443,6 +447,8 @@ public partial class Game : MonoBehaviour
 			GameOverPayoutBonusCurrency.text = (GameOverCurrencyEarned * 2).ToString();
 			GameOverPayoutBonusCareer.text = (GameOverCareerEarned * 2).ToString();
 			GameOverPayoutBonusWeekly.text = (GameOverWeeklyEarned * 2).ToString();
+			AddWeekly(GameOverWeeklyEarned);
+			AddCareer(GameOverCareerEarned);
 			AddCurrency(GameOverCurrencyEarned);
 			bool isRecord = false;
 			// A record is either a higher place or a faster time than the player's own earlier

@@ -79,6 +79,9 @@ public class Menus : MonoBehaviour, IStoreListener {
 		UnityPurchasing.Initialize(this, Builder);
 		Social.localUser.Authenticate(Success => print("Game services signed in: " + Success));
 		PlayerName = Saver.Get("PlayerName");
+		game.TickerCurrency.text = Saver.GetInt("Currency").ToString();
+		game.TickerWeekly.text = Saver.GetInt("WeeklyRewards").ToString();
+		game.TickerCareer.text = Saver.GetInt("CareerRewards").ToString();
 		// The friend code that Settings shows, made once from the device.
 		if (Saver.Get("code") == "") Saver.Set("code", Hash(Settings.DeviceID).Substring(0, 8).ToUpper());
 		StartCoroutine(LoadGame(0));
@@ -318,9 +321,9 @@ public class Menus : MonoBehaviour, IStoreListener {
 		}
 	}
 
-	// Keeps a running total per key and reports the total.
+	// Keeps a running total per key and reports the total; a negative amount (spending) leaves it as it is.
 	public static void Score (string Key, int Amount = 1) {
-		int Total = Saver.GetInt("Score" + Key) + Amount;
+		int Total = Saver.GetInt("Score" + Key) + Math.Max(Amount, 0);
 		Saver.Set("Score" + Key, Total);
 		foreach (LeaderboardClass L in App.Leaderboards) {
 			if (L.Key == Key) Social.ReportScore(Total, L.ID, Success => {});

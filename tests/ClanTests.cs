@@ -142,6 +142,13 @@ public class ClanTests : GameTest
 		DateTime now = DateTime.UtcNow;
 		double toMonday = (now.Date.AddDays(7 - ((int)now.DayOfWeek + 6) % 7) - now).TotalSeconds;
 		Assert.InRange(toMonday - (((n[0] * 24 + n[1]) * 60 + n[2]) * 60 + n[3]), -5, 120);
+		// Each load restarts the one ticker: the countdown keeps to a second a second.
+		for (int i = 0; i < 2; i++) Game.Menu.StartCoroutine(Game.Menu.LoadGame(0));
+		Run("frames 60");
+		int left = Game.ConquestSecondsRemaining;
+		Run("frames 600");
+		Assert.InRange(left - Game.ConquestSecondsRemaining, 9, 11);
+		Run("press MainTeam");
 		Run("press CrewInTab3");
 		Assert.True(Shown("CrewBoardsCareerBanner"));
 		Assert.False(Shown("CrewBoardsConquestEnds"));

@@ -96,6 +96,7 @@ public class CourseTests : GameTest
 		Assert.False(Shown("PopupMenu"));
 		Assert.Equal(8, Saver.GetInt("Currency"));
 		Assert.Equal("8", Find<Text>("TickerCurrency").text);
+		Assert.Equal(20, Social.ReportedScores["YOUR_LEADERBOARD_ID_TOTAL_DIAMONDS"]);
 		Assert.False(Shown("SlotsLock2"));
 		Assert.True(Shown("SlotsLock1"));
 		Run("press SlotsSlot2");
@@ -248,11 +249,10 @@ public class CourseTests : GameTest
 		Until(() => Shown("SlotsInfoMenu"));
 		Assert.True(Saver.GetBoolean("TrackCleared0"));
 		Assert.True(Shown("SlotsInfoUploadApproved"));
-		Run("press SlotsInfoUpload");
+		Assert.EndsWith("| reported achievement YOUR_ACHIEVEMENT_ID_CREATIVE 100", Run("press SlotsInfoUpload"));
 		string code = Saver.Get("TrackCode0");
 		Assert.Equal("SHARE CODE: " + code, Text("SlotsInfoCode"));
 		Assert.Equal(8, code.Length);
-		Assert.Equal(100, Social.ReportedProgress["YOUR_ACHIEVEMENT_ID_CREATIVE"]);
 		Assert.False(Find<InputField>("SlotsInfoName").interactable);
 
 		Run("press SlotsInfoDelete");
@@ -300,6 +300,11 @@ public class CourseTests : GameTest
 
 		Run("press InGamePause");
 		Assert.True(Shown("PauseMenu"));
+		t = Text("InGameTimes3");
+		Game.Torso.velocity = new Vector3(0, 1, 0);
+		var at = Game.Torso.position;
+		Run("frames 60");
+		Assert.Equal((t, at), (Text("InGameTimes3"), Game.Torso.position));
 		Run("press PauseResume");
 		Assert.False(Shown("PauseMenu"));
 		Run("press InGamePause");
@@ -333,6 +338,8 @@ public class CourseTests : GameTest
 		Assert.True(pay > 0);
 		Assert.Equal(pay, Saver.GetInt("Currency"));
 		Assert.Equal(pay.ToString(), Text("TickerCurrency"));
+		Assert.Equal("-", Text("GameOverPayoutCurrencyPieces2"));
+		Assert.Equal("1", Text("TickerCareer"));
 		Assert.True(Shown("GameOverPayoutMenu"));
 		Assert.False(Shown("GameOverRateMenu"));
 		foreach (var id in new[] { "COMPLETE", "SOCIAL", "CHAMPION" }) Assert.Equal(100, Social.ReportedProgress["YOUR_ACHIEVEMENT_ID_" + id]);
@@ -345,13 +352,17 @@ public class CourseTests : GameTest
 		Assert.False(Shown("GameOverMenu"));
 		Until(() => Shown("InGameMenu"), 100);
 		Assert.False(Shown("IntroMenu"));
+		Assert.Equal(Vector3.zero, Game.Torso.velocity);
 		Until(() => Shown("GameOverMenu"));
+		Assert.Equal("-", Text("GameOverPayoutCurrencyPieces0"));
 		double best = Secs(Text("GameOverTimes0"));
 		Run("press GameOverExit");
 		Until(() => Shown("MainMenu"), 100);
 		PlayByCode(code);
 		Assert.Equal("Bob", Text("IntroTrackRecordNames0"));
 		Assert.Equal(best, Secs(Text("IntroTrackRecordTimes0")), 0.011);
+		Load(EngineHost.DataPath);
+		Assert.Equal((2 * pay + "", "2"), (Text("TickerCurrency"), Text("TickerCareer")));
 
 		Load(NewDevice());
 		Login("Cy");

@@ -192,9 +192,8 @@ public class MenuTests : GameTest
 		Login();
 		Run("press MainProfile");
 		Assert.True(Shown("ProfileMenu"));
-		Run("press ProfileLeaderboards");
-		Run("press ProfileAchievements");
-		Assert.Equal(new[] { "Leaderboard", "Achievements" }, Social.ShownUI);
+		Assert.EndsWith("| showed Leaderboard screen", Run("press ProfileLeaderboards"));
+		Assert.EndsWith("| showed Achievements screen", Run("press ProfileAchievements"));
 		Run("press ProfileMusic");
 		Run("press ProfileSound");
 		Assert.True(Menus.MuteMusic);

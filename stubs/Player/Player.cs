@@ -42,10 +42,10 @@ public static class Player
 		return 0;
 	}
 
-	// One typed command; the answer says what it did, with the URLs opened and the errors logged meanwhile.
+	// One typed command; the answer says what it did, with the URLs opened, the game-services reports and screens and the errors logged meanwhile.
 	public static string Run(string line)
 	{
-		int urls = Application.OpenedURLs.Count, errors = EngineHost.Errors.Count;
+		int urls = Application.OpenedURLs.Count, errors = EngineHost.Errors.Count, reports = Social.Reports.Count, screens = Social.ShownUI.Count;
 		string[] a = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
 		string r;
 		try
@@ -82,6 +82,8 @@ public static class Player
 			r = "failed: " + (e.InnerException ?? e).Message;
 		}
 		foreach (var u in Application.OpenedURLs.Skip(urls)) r += " | opened " + u;
+		foreach (var g in Social.Reports.Skip(reports)) r += " | reported " + g;
+		foreach (var g in Social.ShownUI.Skip(screens)) r += " | showed " + g + " screen";
 		var news = EngineHost.Errors.Skip(errors).ToList();
 		if (news.Count > 0) r += " | " + news.Count + " error(s), first: " + news[0].Split('\n')[0];
 		return r;

@@ -62,7 +62,7 @@ namespace UnityEngine
 			lock (posted) { todo = posted.ToList(); posted.Clear(); }
 			foreach (var a in todo) try { a(); } catch (Exception e) { Debug.LogException(e); }
 			RunStarts();
-			fixedAccum += deltaTime;
+			fixedAccum += deltaTime * Time.timeScale;
 			while (fixedAccum >= Time.fixedDeltaTime - 1e-6f)
 			{
 				fixedAccum -= Time.fixedDeltaTime;
@@ -126,12 +126,14 @@ namespace UnityEngine
 		public static float time { get; private set; }
 		public static float deltaTime => inFixed ? fixedDeltaTime : frameDelta;
 		public static float fixedDeltaTime { get; set; } = 0.02f;
+		// Scales deltaTime, time (so WaitForSeconds) and the physics steps; 0 pauses them.
+		public static float timeScale { get; set; } = 1;
 		public static int frameCount { get; private set; }
-		internal static void Reset() { time = frameDelta = 0; frameCount = 0; fixedDeltaTime = 0.02f; inFixed = false; }
+		internal static void Reset() { time = frameDelta = 0; frameCount = 0; fixedDeltaTime = 0.02f; timeScale = 1; inFixed = false; }
 		internal static void Advance(float dt)
 		{
 			frameCount++;
-			frameDelta = dt; time += frameDelta;
+			frameDelta = dt * timeScale; time += frameDelta;
 		}
 	}
 

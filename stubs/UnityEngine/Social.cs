@@ -26,16 +26,20 @@ namespace UnityEngine
 		public static readonly Dictionary<string, double> ReportedProgress = new Dictionary<string, double>();
 		public static readonly Dictionary<string, long> ReportedScores = new Dictionary<string, long>();
 		public static readonly List<string> ShownUI = new List<string>();
-		internal static void Reset() { user = new LocalUser(); ReportedProgress.Clear(); ReportedScores.Clear(); ShownUI.Clear(); }
+		// Not in Unity: every report in order, "achievement ID progress" or "score ID score".
+		public static readonly List<string> Reports = new List<string>();
+		internal static void Reset() { user = new LocalUser(); ReportedProgress.Clear(); ReportedScores.Clear(); ShownUI.Clear(); Reports.Clear(); }
 
 		public static void ReportProgress(string achievementID, double progress, Action<bool> callback)
 		{
 			ReportedProgress[achievementID] = progress;
+			Reports.Add("achievement " + achievementID + " " + progress);
 			EngineHost.Post(() => callback?.Invoke(true));
 		}
 		public static void ReportScore(long score, string board, Action<bool> callback)
 		{
 			ReportedScores[board] = score;
+			Reports.Add("score " + board + " " + score);
 			EngineHost.Post(() => callback?.Invoke(true));
 		}
 		public static void ShowAchievementsUI() => ShownUI.Add("Achievements");
