@@ -830,6 +830,7 @@ public partial class Game : MonoBehaviour {
 		Saver.Save();
 		
 		BuildMenu.SetActive(true);
+		TickerMenu.SetActive(true);
 		
 		ReportFace();
 	}

@@ -454,6 +454,10 @@ public partial class Game: MonoBehaviour
 	public virtual void ShowShop()
 	{
 		ShopMenu.SetActive(true);
+		// Each reward row shows until its press is saved; the Twitter row only after Facebook's.
+		StoreRowRate.SetActive(!Saver.GetBoolean("HasRated2"));
+		StoreRowFacebook.SetActive(!Saver.GetBoolean("FacebookFollow"));
+		StoreRowTwitter.SetActive(Saver.GetBoolean("FacebookFollow") && !Saver.GetBoolean("TwitterFollow"));
 		// Once the doubler is owned, it can't be bought again and the restore button is hidden.
 		if(Saver.GetBoolean("Doubler"))
 		{

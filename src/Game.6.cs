@@ -192,7 +192,7 @@ public partial class Game : MonoBehaviour
 			else if (Name == "SlotsInfoBack") {
 				Saver.Set("TrackName" + VisibleSlot,TrackReportInput.text);
 				Saver.Save();
-				SlotsInfoMenu.SetActive(false);
+				ShowSlots();
 			}
 		} else if (Menu.Begins("Track")) {
 			if (Name == "TrackFlashingConfirm") {

@@ -88,6 +88,9 @@ public class Menus : MonoBehaviour, IStoreListener {
 	}
 
 	void Update () {
+		// The profile's saved toggles: music sources follow "MuteMusic", sound sources "MuteSound".
+		game.MusicSource.mute = game.SongsSource.mute = MuteMusic;
+		game.TapSource.mute = game.BackgroundTapSource.mute = Saver.GetBoolean("MuteSound");
 		Touch[] T = Input.touches;
 		Touches = new CustomTouch[T.Length];
 		for (int i = 0; i < T.Length; i++) {

@@ -239,6 +239,9 @@ public class CourseTests : GameTest
 		Assert.Equal("SHARE CODE: Not Yet Uploaded", Text("SlotsInfoCode"));
 		Run("type SlotsInfoName My Hill!");
 		Assert.Equal("My Hill", Find<InputField>("SlotsInfoName").text);
+		Run("press SlotsInfoBack");
+		Assert.Equal("My Hill", Text("SlotsName0"));
+		Run("press SlotsSlot0");
 		Run("press SlotsInfoUpload");
 		Assert.Equal("You must play and beat your course in order to upload it", Answer());
 		Assert.Equal("My Hill", Saver.Get("TrackName0"));

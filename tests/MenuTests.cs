@@ -127,7 +127,7 @@ public class MenuTests : GameTest
 		Run("touch 300 300 Ended");
 		Run("press DrawDone");
 		Assert.False(Shown("DrawMenu"));
-		Assert.True(Shown("BuildMenu"));
+		Assert.True(Shown("BuildMenu") && Shown("TickerMenu"));
 		string face = Saver.Get("flag_Draw");
 		Assert.Matches("^2525(\\d{4})+7474$", face);
 		Game.nDraw.LoadDraw(face);
@@ -183,6 +183,9 @@ public class MenuTests : GameTest
 		Assert.StartsWith("https://twitter.com/", Application.OpenedURLs[2]);
 		Assert.Equal(260, Saver.GetInt("Currency"));
 		Assert.Equal(260, Social.ReportedScores["YOUR_LEADERBOARD_ID_TOTAL_DIAMONDS"]);
+		Load(EngineHost.DataPath);
+		Run("press MainShop");
+		Assert.DoesNotContain(new[] { "StoreRowRate", "StoreRowFacebook", "StoreRowTwitter" }, Shown);
 	}
 
 	// Job 13: the profile's game-services screens, sound toggles, name, help and more-apps links.
@@ -196,10 +199,10 @@ public class MenuTests : GameTest
 		Assert.EndsWith("| showed Achievements screen", Run("press ProfileAchievements"));
 		Run("press ProfileMusic");
 		Run("press ProfileSound");
-		Assert.True(Menus.MuteMusic);
-		Assert.True(Saver.GetBoolean("MuteSound"));
+		Assert.True(Game.MusicSource.mute && Game.SongsSource.mute && Game.TapSource.mute && Game.BackgroundTapSource.mute);
 		Run("press ProfileMusic");
-		Assert.False(Menus.MuteMusic);
+		Assert.False(Game.MusicSource.mute || Game.SongsSource.mute);
+		Assert.True(Game.TapSource.mute);
 		Run("press ProfileName");
 		Assert.Equal("Alice", Find<InputField>("LoginInput").text);
 		Run("type LoginInput Carol");

@@ -257,7 +257,6 @@ public static class Scene
 		Comp<Button>("StoreRowRate").onClick.AddListener(() => game.StartCoroutine(game.StoreEasterRateOverlay()));
 		Comp<Button>("StoreRowFacebook").onClick.AddListener(() => game.StartCoroutine(game.StoreEasterFacebookOverlay()));
 		Comp<Button>("StoreRowTwitter").onClick.AddListener(() => game.StartCoroutine(game.StoreEasterTwitterOverlay()));
-		Obj("StoreRowTwitter").SetActive(false);
 		foreach (var b in Buttons.Split(' ')) Comp<Button>(b);
 
 		Fill(game, typeof(Game));

@@ -131,10 +131,12 @@ namespace UnityEngine
 	{
 		public AudioClip clip;
 		public float volume = 1, pitch = 1;
+		public bool mute;
+		// What was played and heard: a muted source records nothing.
 		[NonSerialized] public readonly List<AudioClip> PlayedClips = new List<AudioClip>();
-		public void Play() { if (clip != null) PlayedClips.Add(clip); }
+		public void Play() { if (clip != null && !mute) PlayedClips.Add(clip); }
 		public void Stop() { }
-		public void PlayOneShot(AudioClip clip, float volumeScale = 1) { if (clip != null) PlayedClips.Add(clip); }
+		public void PlayOneShot(AudioClip clip, float volumeScale = 1) { if (clip != null && !mute) PlayedClips.Add(clip); }
 	}
 
 	public class RuntimeAnimatorController : Object { }
