@@ -217,6 +217,7 @@ public partial class Game: MonoBehaviour
 		++TimeSinceLastCrewButton;
 		++LastConquestBoardUpdate;
 		++LastCareerBoardUpdate;
+		++LastCrewChatUpdate;
 		--ConquestSecondsRemaining;
 		if(ConquestSecondsRemaining < 0) ConquestSecondsRemaining = 0;
 		CrewUpdateConquestSecondsRemaining();

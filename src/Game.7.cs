@@ -599,8 +599,10 @@ public partial class Game : MonoBehaviour
 					}
 					else if (parts[0] == "-1")
 					{
-						// "-1" means the player is in no crew, so local crew state and the chat
-						// position are cleared.
+						// "-1" means the player is in no crew, so local crew state, the chat lists
+						// and the chat position are cleared.
+						CrewChatPlayers = null;
+						CrewChatMessages = null;
 						CrewChatLastMessageID = 0;
 						Saver.Set("CrewID", 0);
 						Saver.Set("CrewMembers", 0);

@@ -165,6 +165,7 @@ public partial class Game : MonoBehaviour {
 			} else if (www.text == "-2") {
 				Game.Menu.Popup("This clan is full");
 				CrewLoadingWheel.SetActive(false);
+				CrewOutMenu.SetActive(true);
 			} else if (parts.Length > 1 && parts[0] == "1" && ParseYourCrew(parts[1])) {
 				InCrew();
 			} else {

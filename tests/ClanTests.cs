@@ -83,6 +83,14 @@ public class ClanTests : GameTest
 		Answer();
 		Assert.Equal("Open Hill", Game.JoinCrewNames[0].text);
 		Assert.False(Game.JoinCrewRows[1].activeSelf);
+		// Cid joins the open clan and chats there; its lord kicks him and the next check puts him out.
+		Run("press PurchaseCenter");
+		Run("press CrewInTab1");
+		Run("type CrewChatInput Hi Bob");
+		Run("press CrewChatSend");
+		Post("CrewKick", "DeviceID=bob&CrewID=" + Saver.GetInt("CrewID") + "&KickNum=" + Game.YourCrew.Members.Single(m => m.Name == "Cid").ID);
+		Refresh();
+		Assert.True(Shown("CrewJoinMenu"));
 		Run("type CrewJoinSearchInput " + code);
 		Run("press CrewJoinSearchButton");
 		Assert.Equal("Ann Hill", Game.JoinCrewNames[0].text);
@@ -90,6 +98,10 @@ public class ClanTests : GameTest
 		Assert.True(Shown("CrewMineMenu"));
 		Assert.Equal("2/20", Text("CrewMineMembersValue"));
 		Assert.Contains(Game.CrewMineMembersNames, t => t.text == "[Lord] Ann");
+		// The new clan's chat holds none of the old one's.
+		Game.LastCrewChatUpdate = 31;
+		Run("press CrewInTab1");
+		Assert.DoesNotContain(Game.CrewChatMessageObjects, t => t.gameObject.activeInHierarchy && t.text.Contains("Hi Bob"));
 
 		Load(ann);
 		Run("press MainTeam");
@@ -142,13 +154,19 @@ public class ClanTests : GameTest
 		DateTime now = DateTime.UtcNow;
 		double toMonday = (now.Date.AddDays(7 - ((int)now.DayOfWeek + 6) % 7) - now).TotalSeconds;
 		Assert.InRange(toMonday - (((n[0] * 24 + n[1]) * 60 + n[2]) * 60 + n[3]), -5, 120);
+		// A third member posts while Bob is away from the chat.
+		Post("CrewJoin", "DeviceID=cy&PlayerName=Cy&CrewID=" + Saver.GetInt("CrewID"));
+		Post("SendMessage", "DeviceID=cy&PlayerName=Cy&Message=Later&CrewID=" + Saver.GetInt("CrewID") + "&Secret=" + Post("CrewCheck", "DeviceID=cy").Split(':').Last());
 		// Each load restarts the one ticker: the countdown keeps to a second a second.
 		for (int i = 0; i < 2; i++) Game.Menu.StartCoroutine(Game.Menu.LoadGame(0));
 		Run("frames 60");
 		int left = Game.ConquestSecondsRemaining;
-		Run("frames 600");
-		Assert.InRange(left - Game.ConquestSecondsRemaining, 9, 11);
+		Run("frames 1800");
+		Assert.InRange(left - Game.ConquestSecondsRemaining, 29, 31);
+		// Over 30 s since the last fetch, reopening the chat fetches.
 		Run("press MainTeam");
+		Run("press CrewInTab1");
+		Assert.Contains(Game.CrewChatMessageObjects, t => t.gameObject.activeInHierarchy && t.text.Contains("Cy") && t.text.Contains("Later"));
 		Run("press CrewInTab3");
 		Assert.True(Shown("CrewBoardsCareerBanner"));
 		Assert.False(Shown("CrewBoardsConquestEnds"));
@@ -170,7 +188,7 @@ public class ClanTests : GameTest
 
 		Load(ann);
 		Run("press MainTeam");
-		Assert.Equal("1/20", Text("CrewMineMembersValue"));
+		Assert.Equal("2/20", Text("CrewMineMembersValue"));
 		Run("press CrewMineMotto");
 		Run("type CrewMottoSubmitBox Up we go");
 		Run("press CrewMottoPrivacy");
@@ -207,6 +225,7 @@ public class ClanTests : GameTest
 		Assert.Equal("20/20", Game.JoinCrewMembers[0].text);
 		Run("press PurchaseCenter");
 		Assert.Equal("This clan is full", Answer());
+		Assert.True(Shown("CrewJoinMenu"));
 	}
 
 	// Issue 3: ParseYourCrew on a good record (sorted members, remapped indices, clamps, flags, saved values) and on short ones; ParseUnfilled.
