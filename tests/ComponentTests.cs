@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
 
-// Job 15 and 16: the scene components on their own objects, and the app catalogue.
+// Job 15 and 16: Gran on its own objects, and the app catalogue.
 public class ComponentTests : IDisposable
 {
 	public ComponentTests()
@@ -46,51 +46,6 @@ public class ComponentTests : IDisposable
 		Assert.Equal(1f, anim.LookAtWeight);
 	}
 
-	// Job 15, BallReflection and BallCollision: the reflection mirrors the ball's height below the floor (clamped); a tagged hit runs.
-	[Fact]
-	public void BallReflectionAndCollision()
-	{
-		var ball = Obj(new Vector3(2, 0, 3), typeof(Rigidbody), typeof(SphereCollider), typeof(BallCollision));
-		var mirror = Obj(Vector3.zero, typeof(BallReflection)).GetComponent<BallReflection>();
-		mirror.Target = ball.transform;
-		ball.GetComponent<Rigidbody>().isKinematic = true;
-		EngineHost.Frame();
-		Assert.Equal(new Vector3(2, -1.72f, 3), mirror.transform.position);
-		ball.transform.position = new Vector3(0, -1, 0);
-		EngineHost.Frame();
-		Assert.Equal(-1.091f, mirror.transform.position.y, 4);
-		ball.transform.position = new Vector3(0, 5, 0);
-		EngineHost.Frame();
-		Assert.Equal(-6.72f, mirror.transform.position.y, 4);
-		ball.GetComponent<Rigidbody>().isKinematic = false;
-		foreach (var tag in new[] { "Post", "Court", "Boards" })
-		{
-			var floor = Obj(new Vector3(0, 4.2f, 0), typeof(BoxCollider));
-			floor.tag = tag;
-			ball.transform.position = new Vector3(0, 5, 0);
-			ball.GetComponent<Rigidbody>().velocity = Vector3.down * 5;
-			for (int i = 0; i < 4; i++) EngineHost.Frame();
-			Assert.True(ball.transform.position.y > 4.69f);
-			UnityEngine.Object.DestroyImmediate(floor);
-		}
-	}
-
-	// Job 15, FormatNames: the inspector lists printed: every 11th last name, the first names without numbers.
-	[Fact]
-	public void FormatNamesPrintsLists()
-	{
-		var g = new GameObject("Names");
-		g.SetActive(false);
-		var names = g.AddComponent<FormatNames>();
-		void Set(string field, string value) => typeof(FormatNames).GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(names, value);
-		Set("LastNames", string.Join(",", Enumerable.Range(0, 23).Select(i => "L" + i)));
-		Set("FirstNames", "Ann,12,Bob,3.5");
-		Set("FirstNamesFemale", "7,Cat,Dee");
-		g.SetActive(true);
-		EngineHost.Frame();
-		Assert.Equal(new[] { "\"L0\",\"L11\",\"L22\"", "\"Ann\",\"Bob\"", "\"Cat\",\"Dee\"" }, EngineHost.Logs.TakeLast(3));
-	}
-
 	// Job 16: the non-pro catalogue (identity, five diamond packs and the doubler); the pro build has none.
 	[Fact]
 	public void AppCatalogue()
@@ -116,9 +71,54 @@ public class ComponentTests : IDisposable
 	}
 }
 
-// Job 15, NewBehaviourScript on the built scene's hammer: a contact keeps its impulse and a strong hit sounds; leaving resets it.
-public class HammerContactTests : GameTest
+// Job 15 on the built scene: the scene's own components.
+public class SceneComponentTests : GameTest
 {
+	// BallReflection mirrors the torso's height below the floor (clamped); the torso's BallCollision runs on tagged hits.
+	[Fact]
+	public void BallReflectionAndCollision()
+	{
+		var mirror = UnityEngine.Object.FindObjectOfType<BallReflection>();
+		var torso = Game.Torso;
+		torso.position = new Vector3(2, 0, 3);
+		Run("frames 1");
+		Assert.Equal(new Vector3(2, -1.72f, 3), mirror.transform.position);
+		torso.position = new Vector3(0, -1, 0);
+		Run("frames 1");
+		Assert.Equal(-1.091f, mirror.transform.position.y, 4);
+		torso.position = new Vector3(0, 5, 0);
+		Run("frames 1");
+		Assert.Equal(-6.72f, mirror.transform.position.y, 4);
+		torso.gameObject.SetActive(true);
+		torso.GetComponent<Collider>().enabled = true;
+		torso.isKinematic = false;
+		foreach (var tag in new[] { "Post", "Court", "Boards" })
+		{
+			var floor = new GameObject("Floor", typeof(BoxCollider));
+			floor.transform.position = new Vector3(0, 4.2f, 0);
+			floor.tag = tag;
+			torso.position = new Vector3(0, 5.5f, 0);
+			torso.velocity = new Vector3(0, -5, 0);
+			Run("frames 4");
+			Assert.True(torso.position.y > 5.19f);
+			UnityEngine.Object.DestroyImmediate(floor);
+		}
+	}
+
+	// FormatNames prints the inspector lists: every 11th last name, the first names without numbers.
+	[Fact]
+	public void FormatNamesPrintsLists()
+	{
+		var names = UnityEngine.Object.FindObjectOfType<FormatNames>();
+		void Set(string field, string value) => typeof(FormatNames).GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(names, value);
+		Set("LastNames", string.Join(",", Enumerable.Range(0, 23).Select(i => "L" + i)));
+		Set("FirstNames", "Ann,12,Bob,3.5");
+		Set("FirstNamesFemale", "7,Cat,Dee");
+		names.Start();
+		Assert.Equal(new[] { "\"L0\",\"L11\",\"L22\"", "\"Ann\",\"Bob\"", "\"Cat\",\"Dee\"" }, EngineHost.Logs.TakeLast(3));
+	}
+
+	// NewBehaviourScript on the hammer: a contact keeps its impulse and a strong hit sounds; leaving resets it.
 	[Fact]
 	public void HammerContactImpulseAndHitSound()
 	{

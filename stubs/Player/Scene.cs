@@ -177,6 +177,12 @@ public static class Scene
 		game.HandPosition = Obj("InGameWorldHammerFollow/HandPosition", false).transform;
 		game.PlaceholderCharacter = Obj("Torso/PlaceholderCharacter", false).transform;
 		game.PlaceholderCharacter.localPosition = new Vector3(0, -0.5f, 0);
+		// The other scene components with their inspector values: the reflection of the torso, the torso's collision sounds, the name lists.
+		Comp<BallReflection>("BallReflection", false).Target = torso.transform;
+		Fill(torso.gameObject.AddComponent<BallCollision>(), typeof(BallCollision));
+		var names = Comp<FormatNames>("FormatNames", false);
+		foreach (var (list, value) in new[] { ("FirstNamesFemale", "Ann,Bea,Cat"), ("FirstNames", "Bob,Cid,Dan"), ("LastNames", "Hill,Stone,Crag") })
+			typeof(FormatNames).GetField(list, All).SetValue(names, value);
 
 		// Course pieces: per type an active prefab holder with a solid child (collider) and a mesh child (no collider), and an icon button that drags one in.
 		var sizes = new[] { new Vector2(4, 0.5f), new Vector2(1, 1), new Vector2(8, 0.5f), new Vector2(0.5f, 3), new Vector2(2, 2), new Vector2(2, 0.3f) };
