@@ -629,6 +629,7 @@ YourCrew .Members [i ].ID =SortMe [i ].ID ;
 YourCrew .Members [i ].Name =SortMe [i ].Name ;
 YourCrew .Members [i ].Career =SortMe [i ].Career ;
 YourCrew .Members [i ].Weekly =SortMe [i ].Weekly ;
+YourCrew .Members [i ].Level =SortMe [i ].Level ;
 if (YourCrew .Members [i ].ID ==yourMemberID ){
 {
 YourCrew .IndexYou =i ;

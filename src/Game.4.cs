@@ -51,7 +51,7 @@ public partial class Game : MonoBehaviour
         CrewLoadingWheel.SetActive(false);
         CrewOutMenu.SetActive(false);
         CrewInMenu.SetActive(false);
-        Menu.Popup(Loc.L("Error" + ". " + Loc.L("TryLater") + "."));
+        Menu.Popup(Loc.L("Error") + ". " + Loc.L("TryLater") + ".");
         TimeSinceLastCrewButton = 55;
         LastConquestBoardUpdate = 55;
         LastCareerBoardUpdate = 55;
@@ -279,7 +279,10 @@ public partial class Game : MonoBehaviour
                 print(Call.text);
             Crew CreatedCrew = new Crew();
             if (Call.text == "-1")
+            {
+                NeedToSubtractCost = false;
                 Menu.Popup("Error. Try later.");
+            }
             else if (ParseYourCrew(Call.text))
             {
                 YourCrew = CreatedCrew;

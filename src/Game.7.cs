@@ -277,6 +277,10 @@ public partial class Game : MonoBehaviour
 				StartCoroutine(Game.Menu.LoadGame(-1));
 			}
 		}
+		else
+		{
+			Game.Menu.Popup(Loc.L("Error") + ". " + Loc.L("TryLater"));
+		}
 	}
 
 	public IEnumerator Complete()
@@ -301,14 +305,14 @@ public partial class Game : MonoBehaviour
 			yield break;
 		}
 		// Mode -2 is track testing: finishing marks the slot as cleared and goes straight back to
-		// the menu, unless a load is already under way.
+		// the menu, or does nothing more when a load is already under way.
 		if (Menus.GameMode == -2 && !Menus.LoadingGame)
 		{
 			Saver.Set("TrackCleared" + VisibleSlot.ToString(), true);
 			Saver.Save();
 			StartCoroutine(Game.Menu.LoadGame(0));
 		}
-		else
+		else if (Menus.GameMode != -2)
 		{
 			GameOverTimesTrackName.text = ActiveTrackName;
 			GameOverTimesTrackCode.text = Loc.L("Share Code") + ": " + ActiveTrackInviteCode;
@@ -494,7 +498,7 @@ public partial class Game : MonoBehaviour
 						ActiveTrackRecordTimes[i] = MatchTime;
 						ActiveTrackRecordNames[i] = Menus.PlayerName;
 					}
-					else
+					else if (i <= previousRank)
 					{
 						ActiveTrackRecordTimes[i] = oldTimes[i - shift];
 						ActiveTrackRecordNames[i] = oldNames[i - shift];

@@ -160,8 +160,8 @@ public partial class Game : MonoBehaviour {
 				i = 0;
 				while (i <
 				       ParsedUnfilledCrew.Count) {
-					// The second list is appended with its first two entries swapped.
-					if (i == 0) {
+					// The second list is appended with its first two entries swapped, when it has two.
+					if (i == 0 && ParsedUnfilledCrew.Count > 1) {
 						crews.Add(ParsedUnfilledCrew[1]);
 					} else if (i ==
 					           1) {

@@ -787,10 +787,11 @@ public partial class Game : MonoBehaviour {
 				}
 				if (Menus.Touches.Length == 2) {
 					// Pinch zoom: spreading the fingers by one inch reduces orthographicSize by 4.
-					// Nothing here clamps the size, so it can reach zero or go negative. Inertia
-					// is cleared so the pan does not continue.
+					// The size stays at least 2, the race camera's size. Inertia is cleared so the
+					// pan does not continue.
 					PannedOrZoomed = true;
 					GetComponent<Camera> ().orthographicSize -= (Vector2.Distance (TwoFingers [0], TwoFingers [1]) - Vector2.Distance (TwoFingersLastFrame [0], TwoFingersLastFrame [1])) / Settings.DPI * 4;
+					GetComponent<Camera> ().orthographicSize = Mathf.Max (GetComponent<Camera> ().orthographicSize, 2);
 					TwoFingersLastFrame [0] = TwoFingers [0];
 					TwoFingersLastFrame [1] = TwoFingers [1];
 					CamInertia = Vector2.zero;

@@ -47,6 +47,7 @@ public class NewBehaviourScript : MonoBehaviour
     // above the typical value shown above.
     Vector3 newForce = Vector3.ClampMagnitude(extraGravityForce, 9999 * Time.fixedDeltaTime);
     force += newForce;
+    Torso.AddForce(force);
   }
   
   public virtual void Main()

@@ -235,6 +235,7 @@ public class ClanTests : GameTest
 		Assert.True(Game.ParseYourCrew("7;My%20Clan;0;2;11,Ann,5,10,1^12,Bob,3,50,0^13,Cid,9,10,2;CODE1234;3;99;TAG;Go%21;1;2024-01-02;90061;4"));
 		Crew c = Game.YourCrew;
 		Assert.Equal(new[] { "Bob", "Cid", "Ann" }, c.Members.Select(m => m.Name));
+		Assert.Equal(new[] { 1, 2, 1 }, c.Members.Select(m => m.Level));
 		Assert.Equal((2, 1, false), (c.IndexYou, c.IndexAdmin, c.IsAdmin));
 		Assert.Equal(("My Clan", "Cid", "CODE1234", 7, "TAG", "Go!", true), (c.Name, c.AdminName, c.InviteCode, c.Icon, c.Tag, c.Motto, c.IsPrivate));
 		Assert.Equal((70, 17, 90061), (c.Career, c.Weekly, Game.ConquestSecondsRemaining));

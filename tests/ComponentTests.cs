@@ -146,5 +146,12 @@ public class SceneComponentTests : GameTest
 		Drop(1);
 		Assert.Equal(played + 1, Game.TapSource.PlayedClips.Count);
 		Assert.True(NewBehaviourScript.Imp.y > 0);
+		// The torso falls with gravity less the hammer script's counter-force.
+		var torso = Game.Torso;
+		torso.gameObject.SetActive(true);
+		torso.isKinematic = false;
+		(torso.position, torso.velocity) = (new Vector3(0, 50, 0), Vector3.zero);
+		EngineHost.Frame(0.02f);
+		Assert.Equal(-9.81f * 0.02f * 0.98f, torso.velocity.y, 4);
 	}
 }

@@ -173,6 +173,9 @@ public class CourseTests : GameTest
 		Run("touch 440 360 Moved 840 360 Moved");
 		Run("touch 440 360 Ended 840 360 Ended");
 		Assert.Equal(7 - 200 / 300f * 4, cam.orthographicSize, 2);
+		Run("touch 440 360 Began 840 360 Began");
+		Run("touch 40 360 Moved 1240 360 Moved");
+		Assert.Equal(2, cam.orthographicSize);
 	}
 
 	// Job 4 save rules and the save format: too close gives the popup and no save; apart saves, reopening loads the same pieces.
@@ -330,10 +333,12 @@ public class CourseTests : GameTest
 		Load(NewDevice());
 		Login("Bob");
 		PlayByCode(code);
+		(Game.ActiveTrackRecordNames, Game.ActiveTrackRecordTimes) = (new[] { "Ann", "Bob", "Cy" }, new[] { 100f, 200, 300 });
 		Drop();
 		Run("touch 1130 150 Began");
 		Until(() => Shown("GameOverMenu"));
 		Run("touch 1130 150 Ended");
+		Assert.Equal(new[] { "Bob", "Ann", "Cy" }, Game.ActiveTrackRecordNames);
 		Assert.Equal("1ST PLACE", Text("GameOverResult"));
 		Assert.Equal("Bob", Text("GameOverTimesNames0"));
 		Assert.StartsWith("0:0", Text("GameOverTimes0"));

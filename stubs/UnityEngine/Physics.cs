@@ -18,6 +18,7 @@ namespace UnityEngine
 		public Vector3 position { get => transform.position; set => transform.position = value; }
 		public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
 		public void MovePosition(Vector3 p) => position = p;
+		public void AddForce(Vector3 force) => AddForce(force * Time.fixedDeltaTime, ForceMode.Impulse);
 		public void AddForce(Vector3 force, ForceMode mode)
 		{
 			if (isKinematic) return;
