@@ -15,25 +15,3 @@ public class CustomTouch {
 	public float time;
 	public bool TouchesAllMember;
 }
-
-[System.Serializable]
-public class TouchObject {
-	public int TouchID;
-	public bool IsOverObject;
-
-	public TouchObject(int T, bool I) {
-		TouchID = T;
-		IsOverObject = I;
-	}
-}
-
-[System.Serializable]
-public class FontColors {
-	public string Name;
-	public Color Col;
-
-	public FontColors(string N, Color C) {
-		Name = N;
-		Col = C;
-	}
-}
