@@ -538,7 +538,7 @@ public partial class Game : MonoBehaviour
             localPosition.z = 0;
             gameObject.transform.localPosition = localPosition;
             gameObject.transform.localRotation = Quaternion.identity;
-            CrewChatMessageObjects.Add(gameObject.GetComponent(typeof(Text)) as Text);
+            CrewChatMessageObjects.Add(gameObject.GetComponent<Text>());
         }
         for (int index = 0; index < CrewChatMessageObjects.Count; ++index)
         {

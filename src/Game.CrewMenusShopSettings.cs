@@ -274,15 +274,14 @@ public partial class Game: MonoBehaviour
 				// reset to one and its z set to zero.
 				C = Instantiate(T.gameObject);
 				C.transform.SetParent(T.parent);
-				((RectTransform)C.GetComponent(typeof(RectTransform))).localScale = Vector3.one;
-				int _ = 0;
-				Vector3 __ = ((RectTransform)C.GetComponent(typeof(RectTransform))).localPosition;
-				__.z =  _;
-				Vector3 ___ = ((RectTransform)C.GetComponent(typeof(RectTransform))).localPosition = __;
+				C.transform.localScale = Vector3.one;
+				Vector3 localPosition = C.transform.localPosition;
+				localPosition.z = 0;
+				C.transform.localPosition = localPosition;
 			}
 			C.name = "KickButton" + Convert.ToString(N);
-			CrewKickButtons[N] = (Button)((RectTransform)C.GetComponent(typeof(RectTransform))).gameObject.GetComponent(typeof(Button));
-			CrewKickButtonTexts[N] = (Text)((RectTransform)((RectTransform)C.transform.GetChild(0)).gameObject.GetComponent(typeof(RectTransform))).gameObject.GetComponent(typeof(Text));
+			CrewKickButtons[N] = C.GetComponent<Button>();
+			CrewKickButtonTexts[N] = C.transform.GetChild(0).GetComponent<Text>();
 			// The listener passes the slot index N, so button N acts on member slot N.
 			Menus.AddButtonListener(CrewKickButtons[N], CrewKickButtonEvent, N);
 		}
@@ -303,17 +302,16 @@ public partial class Game: MonoBehaviour
 			// A row missing from the masked holder is looked up in the nearby holder.
 			if(!T) T = (RectTransform)CrewBoardsMenu.transform.Find("Panel/CrewBoardsNearbyRowHolder/BoardRow" + Convert.ToString(i));
 			CrewBoardsRows[i] = T.gameObject;
-			CrewBoardsNumbers[i] = (Text)((RectTransform)T.Find ("Number")).GetComponent(typeof(Text));
-			CrewBoardsNames[i] = (Text)((RectTransform)T.Find ("NameBox/CrewBoardsName")).GetComponent(typeof(Text));
-			CrewBoardsValues[i] = (Text)((RectTransform)T.Find ("ValueBox/CrewBoardsValue")).GetComponent(typeof(Text));
-			CrewBoardsValueBoxes[i] = (Image)((RectTransform)T.Find ("ValueBox")).GetComponent(typeof(Image));
-			CrewBoardsIcons[i] = (Image)((RectTransform)T.Find ("CrewBoardsIcon")).GetComponent(typeof(Image));
-			CrewBoardsTags[i] = (Text)((RectTransform)T.Find ("CrewBoardsIcon/CrewBoardsTag")).GetComponent(typeof(Text));
-			((RectTransform)T).localScale = Vector3.one;
-			int _ = 0;
-			Vector3 __ = ((RectTransform)T).localPosition;
-			__.z = _;
-			Vector3 ___ = ((RectTransform)T).localPosition = __;
+			CrewBoardsNumbers[i] = T.Find ("Number").GetComponent<Text>();
+			CrewBoardsNames[i] = T.Find ("NameBox/CrewBoardsName").GetComponent<Text>();
+			CrewBoardsValues[i] = T.Find ("ValueBox/CrewBoardsValue").GetComponent<Text>();
+			CrewBoardsValueBoxes[i] = T.Find ("ValueBox").GetComponent<Image>();
+			CrewBoardsIcons[i] = T.Find ("CrewBoardsIcon").GetComponent<Image>();
+			CrewBoardsTags[i] = T.Find ("CrewBoardsIcon/CrewBoardsTag").GetComponent<Text>();
+			T.localScale = Vector3.one;
+			Vector3 localPosition = T.localPosition;
+			localPosition.z = 0;
+			T.localPosition = localPosition;
 		}
 		// The template row is reused as row 0. Each copy is wired with its own index for
 		// JoinCrewButton.
@@ -334,28 +332,26 @@ public partial class Game: MonoBehaviour
 			{
 				R = (RectTransform)Instantiate(CrewJoinRow).transform;
 				R.SetParent(CrewJoinRow.transform.parent);
-				((RectTransform)R).localScale = Vector3.one;
-				int _ = 0;
-				Vector3 __ = ((RectTransform)R).localPosition;
-				__.z = _;
-				Vector3 ___ = ((RectTransform)R).localPosition = __;
+				R.localScale = Vector3.one;
+				Vector3 localPosition = R.localPosition;
+				localPosition.z = 0;
+				R.localPosition = localPosition;
 			}
 			JoinCrewRows[I] = R.gameObject;
-			JoinCrewTops[I] = (Text)((RectTransform)R.Find ("PurchaseCenter/MessageMask/PurchaseCenterTop")).GetComponent(typeof(Text));
-			JoinCrewTops2[I] = (Text)((RectTransform)R.Find ("PurchaseCenter/MessageMask/PurchaseCenterTop2")).GetComponent(typeof(Text));
-			JoinCrewNames[I] = (Text)((RectTransform)R.Find ("PurchaseCenter/PurchaseCenterValue")).GetComponent(typeof(Text));
-			JoinCrewIcons[I] = (Image)((RectTransform)R.Find ("PurchaseCenter/PurchaseCenterImage")).GetComponent(typeof(Image));
-			JoinCrewMembers[I] = (Text)((RectTransform)R.Find("PurchaseCenter/Stats/MembersBox/Members")).GetComponent(typeof(Text));
-			JoinCrewCareer[I] = (Text)((RectTransform)R.Find("PurchaseCenter/Stats/CareerBox/Career")).GetComponent(typeof(Text));
-			JoinCrewWeekly[I] = (Text)((RectTransform)R.Find("PurchaseCenter/Stats/WeeklyBox/Weekly")).GetComponent(typeof(Text));
-			JoinCrewTags[I] = (Text)((RectTransform)R.Find("PurchaseCenter/PurchaseCenterImage/CrewTag")).GetComponent(typeof(Text));
-			Menus.AddButtonListener((Button)((RectTransform)R.Find("PurchaseCenter")).GetComponent(typeof(Button)), JoinCrewButton, I);
+			JoinCrewTops[I] = R.Find ("PurchaseCenter/MessageMask/PurchaseCenterTop").GetComponent<Text>();
+			JoinCrewTops2[I] = R.Find ("PurchaseCenter/MessageMask/PurchaseCenterTop2").GetComponent<Text>();
+			JoinCrewNames[I] = R.Find ("PurchaseCenter/PurchaseCenterValue").GetComponent<Text>();
+			JoinCrewIcons[I] = R.Find ("PurchaseCenter/PurchaseCenterImage").GetComponent<Image>();
+			JoinCrewMembers[I] = R.Find("PurchaseCenter/Stats/MembersBox/Members").GetComponent<Text>();
+			JoinCrewCareer[I] = R.Find("PurchaseCenter/Stats/CareerBox/Career").GetComponent<Text>();
+			JoinCrewWeekly[I] = R.Find("PurchaseCenter/Stats/WeeklyBox/Weekly").GetComponent<Text>();
+			JoinCrewTags[I] = R.Find("PurchaseCenter/PurchaseCenterImage/CrewTag").GetComponent<Text>();
+			Menus.AddButtonListener(R.Find("PurchaseCenter").GetComponent<Button>(), JoinCrewButton, I);
 			
-			((RectTransform)R).localScale = Vector3.one;
-			int Y = 0;
-			Vector3 P = ((RectTransform)R).localPosition;
-			P.z = Y;
-			Vector3 P2 = ((RectTransform)R).localPosition = P;
+			R.localScale = Vector3.one;
+			Vector3 rowPosition = R.localPosition;
+			rowPosition.z = 0;
+			R.localPosition = rowPosition;
 		}
 		CrewMineMemberRows = new Image[CrewMembersLimit];
 		CrewMineMembersNames = new Text[CrewMembersLimit];
@@ -374,16 +370,15 @@ public partial class Game: MonoBehaviour
 			}
 			T.localScale = Vector3.one;
 			T.localRotation = Quaternion.identity;
-			int _ = 0;
-			Vector3 __ = T.localPosition;
-			__.z = _;
-			Vector3 ___ = T.localPosition = __;
+			Vector3 localPosition = T.localPosition;
+			localPosition.z = 0;
+			T.localPosition = localPosition;
 			
 			T.name = "CrewMineMembersRow" + Convert.ToString(i);
-			CrewMineMemberRows[i] = (Image)((RectTransform)T).gameObject.GetComponent(typeof(Image));
-			CrewMineMembersNames[i] = (Text)((RectTransform)T.Find("Name")).GetComponent(typeof(Text));
-			CrewMineMembersWeekly[i] = (Text)((RectTransform)T.Find("Weekly")).GetComponent(typeof(Text));
-			CrewMineMembersCareer[i] = (Text)((RectTransform)T.Find("Career")).GetComponent(typeof(Text));
+			CrewMineMemberRows[i] = T.GetComponent<Image>();
+			CrewMineMembersNames[i] = T.Find("Name").GetComponent<Text>();
+			CrewMineMembersWeekly[i] = T.Find("Weekly").GetComponent<Text>();
+			CrewMineMembersCareer[i] = T.Find("Career").GetComponent<Text>();
 		}
 		
 		// One picker button per entry in CrewIcons. Each passes its index to CrewChooseIconSelect.
@@ -398,14 +393,13 @@ public partial class Game: MonoBehaviour
 			}
 			T.localScale = Vector3.one;
 			T.localRotation = Quaternion.identity;
-			int _ = 0;
-			Vector3 __ = T.localPosition;
-			__.z = _;
-			Vector3 ___ = T.localPosition = __;
+			Vector3 localPosition = T.localPosition;
+			localPosition.z = 0;
+			T.localPosition = localPosition;
 			
 			T.gameObject.name = "CrewChooseIconButton" + Convert.ToString(i);
-			((Image)((RectTransform)T).GetComponent(typeof(Image))).sprite = CrewIcons[i];
-			Menus.AddButtonListener((Button)((RectTransform)T).GetComponent(typeof(Button)), CrewChooseIconSelect, i);
+			T.GetComponent<Image>().sprite = CrewIcons[i];
+			Menus.AddButtonListener(T.GetComponent<Button>(), CrewChooseIconSelect, i);
 		}
 	}
 	public virtual IEnumerator StoreRatePressed()

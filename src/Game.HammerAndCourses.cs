@@ -84,8 +84,8 @@ public partial class Game : MonoBehaviour {
 		// torso, Atan2 gives 90 and rot_z is 180.
 		float rot_z = Mathf.Atan2(ct.y - ch.y, ct.x - ch.x) * 180 / Mathf.PI + 90;
 		
-		(Hammer.GetComponent(typeof(Rigidbody)) as Rigidbody).AddForce(Val * 20, ForceMode.Impulse);
-		(Hammer.GetComponent(typeof(Rigidbody)) as Rigidbody).rotation = Quaternion.Euler(new Vector3(0, 0, rot_z));
+		Hammer.AddForce(Val * 20, ForceMode.Impulse);
+		Hammer.rotation = Quaternion.Euler(new Vector3(0, 0, rot_z));
 		
 		// A world object that makes the in-game Hammer float back to the player's point
 		
@@ -176,11 +176,11 @@ public partial class Game : MonoBehaviour {
 		
 		StopCoroutine("FlashPiece");
 		
-		if (FlashingMeshes != null && (bool)(FlashingMeshes[0]))
+		if (FlashingMeshes != null && FlashingMeshes[0])
 		{
 			for (int b = 0; b < FlashingMeshes.Length; b++)
 			{
-				(FlashingMeshes[b] as Renderer).enabled = true;
+				FlashingMeshes[b].enabled = true;
 			}
 			
 			FlashingMeshes = null;
@@ -405,7 +405,7 @@ public partial class Game : MonoBehaviour {
 		{
 			VersionText.SetActive(true);
 			
-			(GetComponent(typeof(CameraKey)) as Behaviour).enabled = true;
+			GetComponent<CameraKey>().enabled = true;
 			DraggingObject = null;
 			
 			DB.Tick();
@@ -486,8 +486,8 @@ public partial class Game : MonoBehaviour {
 		InGameHammer.color = Color.white;
 		InGameHammerAdvisor.color = Color.white;
 		
-		(InGameHammer.transform.Find("Highlight").GetComponent(typeof(Image)) as Image).color = new Color(1, 1, 1, 0.5f);
-		(InGameHammerAdvisor.transform.Find("Highlight").GetComponent(typeof(Image)) as Image).color = new Color(1, 1, 1, 0.5f);
+		InGameHammer.transform.Find("Highlight").GetComponent<Image>().color = new Color(1, 1, 1, 0.5f);
+		InGameHammerAdvisor.transform.Find("Highlight").GetComponent<Image>().color = new Color(1, 1, 1, 0.5f);
 		
 		InGameCard.anchoredPosition = new Vector2(2.5f, 42);
 		
@@ -540,16 +540,16 @@ public partial class Game : MonoBehaviour {
 
 		// Only the hammer matching the unlocked type is shown, with types 3 and above sharing
 		// NewHammer3. NewHammer0 is then switched on regardless.
-		NewHammer0.SetActive(Saver.GetInt("UnlockedHammerType") == 0 ? true : false);
-		NewHammer1.SetActive(Saver.GetInt("UnlockedHammerType") == 1 ? true : false);
-		NewHammer2.SetActive(Saver.GetInt("UnlockedHammerType") == 2 ? true : false);
-		NewHammer3.SetActive(Saver.GetInt("UnlockedHammerType") >= 3 ? true : false);
+		NewHammer0.SetActive(Saver.GetInt("UnlockedHammerType") == 0);
+		NewHammer1.SetActive(Saver.GetInt("UnlockedHammerType") == 1);
+		NewHammer2.SetActive(Saver.GetInt("UnlockedHammerType") == 2);
+		NewHammer3.SetActive(Saver.GetInt("UnlockedHammerType") >= 3);
 		
 		NewHammer3Anim.Play("");
 		
 		NewHammer0.SetActive(true);
 		
-		if (Hammer.GetComponent(typeof(HingeJoint2D)) as HingeJoint2D)
+		if (Hammer.GetComponent<HingeJoint2D>())
 		{
 			Destroy(Hammer.GetComponent(typeof(HingeJoint2D)));
 		}
@@ -584,7 +584,7 @@ public partial class Game : MonoBehaviour {
 	public virtual void GenerateClouds()
 	{
 		// Clears any clouds from an earlier call so they never pile up.
-		if (Clouds != null) for (int a = 0; a < Clouds.Length; a++) if ((bool)Clouds[a]) Destroy(Clouds[a]);
+		if (Clouds != null) for (int a = 0; a < Clouds.Length; a++) if (Clouds[a]) Destroy(Clouds[a]);
 		
 		Clouds = new GameObject[150];
 		
@@ -645,7 +645,7 @@ public partial class Game : MonoBehaviour {
 			CameraSway.x = CameraSway.x + 1.2f * Time.deltaTime * 0.3f;
 			CameraSway.y = CameraSway.y + 0.8f * Time.deltaTime * 0.3f;
 			
-			Vector2 CameraSwayUsable = (new Vector2((Mathf.Sin(CameraSway.x) * 3f), (Mathf.Sin(CameraSway.y) * 3f))) * 1;
+			Vector2 CameraSwayUsable = new Vector2(Mathf.Sin(CameraSway.x) * 3f, Mathf.Sin(CameraSway.y) * 3f);
 			
 			transform.eulerAngles = Vector3.zero + new Vector3(CameraSwayUsable.x, CameraSwayUsable.y, 0);
 			
@@ -714,8 +714,8 @@ public partial class Game : MonoBehaviour {
 					yield break;
 				}
 				
-				yield return new WaitForSeconds(UpdatesPerSecond * 1);
-				Time -= UpdatesPerSecond * 1;
+				yield return new WaitForSeconds(UpdatesPerSecond);
+				Time -= UpdatesPerSecond;
 			}
 			
 			// Clearing the flag after a timeout lets the next match try to get the server time
@@ -810,7 +810,7 @@ public partial class Game : MonoBehaviour {
 		// Parents the character to the preview object so it turns with it.
 		CharParams[0].Character.transform.SetParent(DrawPreviewRotatingObject);
 		
-		nDraw.DrawPreviewMaterial = (CharParams[0].Face.GetComponent(typeof(Renderer)) as Renderer).sharedMaterial;
+		nDraw.DrawPreviewMaterial = CharParams[0].Face.GetComponent<Renderer>().sharedMaterial;
 		
 		CharParams[0].Character.transform.localPosition = new Vector3(-0.084f, 0.049f, -0.892f);
 		CharParams[0].Character.transform.localEulerAngles = new Vector3(-90f, 90f, 90f);
@@ -1002,7 +1002,7 @@ public partial class Game : MonoBehaviour {
 		transform.position = new Vector3(0, 0, -100);
 		transform.eulerAngles = new Vector3(0, 0, 0);
 		
-		(GetComponent(typeof(Camera)) as Camera).orthographicSize = 7;
+		GetComponent<Camera>().orthographicSize = 7;
 		
 		TwoFingersLastFrame = new Vector2[2];
 		
@@ -1056,7 +1056,7 @@ public partial class Game : MonoBehaviour {
 	{
 		transform.position = new Vector3(transform.position.x, transform.position.y, -100);
 		
-		(GetComponent(typeof(Camera)) as Camera).farClipPlane = 1000;
+		GetComponent<Camera>().farClipPlane = 1000;
 		
 		ObjectsCreated = 0;
 		BuildTrackCreatedObjects = new List<BuildTrackObject>();
@@ -1098,7 +1098,7 @@ public partial class Game : MonoBehaviour {
 			
 			if (ObjectData[0] == "-1")
 			{
-				TrackStartPos = (Vector2)Obj.transform.position;
+				TrackStartPos = Obj.transform.position;
 				
 				Obj.layer = 12;
 				
@@ -1107,7 +1107,7 @@ public partial class Game : MonoBehaviour {
 			}
 			else if (ObjectData[0] == "-2")
 			{
-				TrackEndPos = (Vector2)Obj.transform.position;
+				TrackEndPos = Obj.transform.position;
 				Obj.layer = 13;
 			}
 		}

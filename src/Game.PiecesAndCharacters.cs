@@ -1,5 +1,4 @@
 using System.Collections.Generic;using System.Collections;using System.Text.RegularExpressions;
-using Boo.Lang.Runtime;using UnityScript.Lang;
 using UnityEngine;
 using UnityEngine.UI;
 public partial class Game : MonoBehaviour{
@@ -20,10 +19,10 @@ public partial class Game : MonoBehaviour{
 	{int  objectIndex = 0 ;while (objectIndex <BuildTrackCreatedObjects .Count ){int  i =objectIndex ;objectIndex ++;
 	{
 	if (BuildTrackCreatedObjects [i ].Obj .layer ==12 ||BuildTrackCreatedObjects [i ].Obj .layer ==13 ){
-	{IEnumerator pieceEnumerator = UnityRuntimeServices .GetEnumerator ( DraggingObject .transform );while (pieceEnumerator .MoveNext ()){object  el =pieceEnumerator .Current ;Transform  pi  =( Transform )RuntimeServices .Coerce ( el , typeof ( Transform ) );
+	{foreach (Transform  pi in DraggingObject .transform ){
 	{
 	Component pieceCollider =pi.GetComponent ( typeof ( Collider ) );
-	if (pieceCollider &&(( Renderer )BuildTrackCreatedObjects [i ].Obj .GetComponent ( typeof ( Renderer ) )).bounds .Intersects ( (( Collider )pi .GetComponent ( typeof ( Collider ) )).bounds )){
+	if (pieceCollider &&BuildTrackCreatedObjects [i ].Obj.GetComponent<Renderer>().bounds .Intersects ( pi.GetComponent<Collider>().bounds )){
 	check =true ;
 	// While more than 20 units remain below BuildLimit, the piece moves up; otherwise it moves
 	// down. If it keeps overlapping, this loop does not end.
@@ -63,19 +62,19 @@ public virtual  GameObject  InstantiateBuildTrackObject ( int  Type ){
 Type =Mathf .Clamp ( Type , -99 , TrackObjects .Holders .Length -1 );
 GameObject  Obj  = null ;
 if (Type ==-1 ){
-Obj =  (GameObject )	 UnityEngine.Object.Instantiate(	( GameObject ) TrackStart );
+Obj =  Instantiate( TrackStart );
 Obj .layer =12 ;
 Obj .SetActive ( true );
 }
 else if (Type ==-2 ){
-Obj =  (GameObject )	 UnityEngine.Object.Instantiate(	( GameObject ) TrackEnd );
+Obj =  Instantiate( TrackEnd );
 Obj .layer =13 ;
 Obj .SetActive ( true );
 }
 else {
-Obj =  (GameObject )	 UnityEngine.Object.Instantiate(	( GameObject ) TrackObjects .Holders [Type ]);
+Obj =  Instantiate( TrackObjects .Holders [Type ] );
 GameObject  Hit  = null ;
-{IEnumerator pieceEnumerator = UnityRuntimeServices .GetEnumerator ( Obj .transform );while (pieceEnumerator .MoveNext ()){object  el =pieceEnumerator .Current ;Transform  Piece  =( Transform )RuntimeServices .Coerce ( el , typeof ( Transform ) );
+{foreach (Transform  Piece in Obj .transform ){
 {
 Component pieceCollider =Piece.GetComponent ( typeof ( Collider ) );
 if (!pieceCollider ){
@@ -89,16 +88,16 @@ break ;
 }
 }
 }}
-((Renderer) Hit.GetComponent ( typeof ( Renderer ) )).lightmapIndex = (( Renderer )TrackObjects .Meshes [Type ].GetComponent ( typeof ( Renderer ) ) ).lightmapIndex;
-((Renderer) Hit.GetComponent ( typeof ( Renderer ) )).lightmapScaleOffset = (( Renderer )TrackObjects .Meshes [Type ].GetComponent ( typeof ( Renderer ) ) ).lightmapScaleOffset;
-Obj .transform .eulerAngles =new  Vector3  (( float ) 0 ,( float ) 0 ,( float ) 0 );
-Obj .transform .Rotate ( new  Vector3  (( float ) 0 ,( float ) 180 ,( float ) 0 ),Space .World);
+Hit.GetComponent<Renderer>().lightmapIndex = TrackObjects .Meshes [Type ].GetComponent<Renderer>().lightmapIndex;
+Hit.GetComponent<Renderer>().lightmapScaleOffset = TrackObjects .Meshes [Type ].GetComponent<Renderer>().lightmapScaleOffset;
+Obj .transform .eulerAngles =new  Vector3  (0 ,0 ,0 );
+Obj .transform .Rotate ( new  Vector3  (0 ,180 ,0 ),Space .World);
 }
 ObjectsCreated ++;
 // The camera backs off 10 units and its far clip grows by 10 for every object, so the new depth
 // stays in view.
 transform .position =new  Vector3 (transform.position.x,transform.position.y,transform.position.z-10);
-(( Camera )GetComponent ( typeof ( Camera ) )).farClipPlane =(( Camera )GetComponent ( typeof ( Camera ) )).farClipPlane +10 ;
+GetComponent<Camera>().farClipPlane =GetComponent<Camera>().farClipPlane +10 ;
 return  Obj ;
 }
 
@@ -119,9 +118,9 @@ return ;
 BuildTrackWarningObjects .Add ( Obj );
 // The shared material is stored before .material creates a per-renderer copy, so that removal can
 // restore the original.
-BuildTrackWarningMaterials .Add ((( Renderer )Obj .GetComponent ( typeof ( Renderer ) )).sharedMaterial );
-(( Renderer )Obj .GetComponent ( typeof ( Renderer ) ) ).material.shader =Shader .Find ( "Legacy Shaders/Diffuse" );
-(( Renderer )Obj .GetComponent ( typeof ( Renderer ) ) ).material.color =Color .red ;
+BuildTrackWarningMaterials .Add (Obj.GetComponent<Renderer>().sharedMaterial );
+Obj.GetComponent<Renderer>().material.shader =Shader .Find ( "Legacy Shaders/Diffuse" );
+Obj.GetComponent<Renderer>().material.color =Color .red ;
 }
 
 
@@ -129,7 +128,7 @@ public virtual void  RemoveBuildTrackWarningObjects ( GameObject  Obj ){
 {int  warningIndex = 0 ;while (warningIndex <BuildTrackWarningObjects .Count ){int  i =warningIndex ;warningIndex ++;
 {
 if (BuildTrackWarningObjects [i ]==Obj ){
-(( Renderer )Obj .GetComponent ( typeof ( Renderer ) ) ).material =BuildTrackWarningMaterials [i ];
+Obj.GetComponent<Renderer>().material =BuildTrackWarningMaterials [i ];
 BuildTrackWarningObjects .RemoveAt ( i );
 BuildTrackWarningMaterials .RemoveAt ( i );
 break ;
@@ -146,7 +145,7 @@ break ;
 public virtual void  RemoveAllBuildTrackWarningObjects (){
 {int  warningIndex = 0 ;while (warningIndex <BuildTrackWarningObjects .Count ){int  i =warningIndex ;warningIndex ++;
 {
-(( Renderer )BuildTrackWarningObjects [i ].GetComponent ( typeof ( Renderer ) )).material =BuildTrackWarningMaterials [i ];
+BuildTrackWarningObjects [i ].GetComponent<Renderer>().material =BuildTrackWarningMaterials [i ];
 }
 }
 }
@@ -191,19 +190,19 @@ f +=Time .deltaTime ;
 public virtual void  ShowCharacter ( int  Index ){
 Tutorial ( 9 );
 VisibleCharacter =Index ;
-(( Text )CharacterName.GetComponent ( typeof ( Text ) )).text = Loc.L("Character" + Index.ToString());
+CharacterName.text = Loc.L("Character" + Index.ToString());
 GenerateCharacter ( 0 , Index ,Saver .Get ( "flag_Draw" ),Saver .GetInt ( "Shoes" ));
 ChangeLayersRecursively ( CharParams [0 ].Character .transform );
 CharParams [0 ].Anim .runtimeAnimatorController =IdleController ;
 CharParams [0 ].Character .transform .SetParent ( CharacterMenu .transform );
-nDraw .DrawPreviewMaterial =(( Renderer )CharParams [0 ].Face .GetComponent ( typeof ( Renderer ) )).sharedMaterial ;
+nDraw .DrawPreviewMaterial =CharParams [0 ].Face.GetComponent<Renderer>().sharedMaterial ;
 CharParams [0 ].Character .transform .localPosition =new  Vector3  (349 ,-271 ,-58.6f );
 CharParams [0 ].Character .transform .localScale =Vector3 .one *129 ;
-(( Text )CharacterRecoveryValue.GetComponent ( typeof ( Text ) )).text = "+" + Mathf.Round((CharacterBonus()-1)*100).ToString() + "%";
+CharacterRecoveryValue.text = "+" + Mathf.Round((CharacterBonus()-1)*100).ToString() + "%";
 {int  characterIndex = 0 ;while (characterIndex <CharacterPrefabs .Length ){int  i =characterIndex ;characterIndex ++;
 {
 CharacterCostValues [i ].transform .parent .gameObject.SetActive ( false );
-(( Button )CharacterButtons [i ].GetComponent ( typeof ( Button ) )).interactable =true ;
+CharacterButtons [i ].interactable =true ;
 if (CharacterOwned ( i )){
 print ( i.ToString() + "owned" );
 }
@@ -211,7 +210,7 @@ else {
 {
 print ( i.ToString() + "nope" );
 CharacterCostValues [i ].transform .parent .gameObject.SetActive ( true );
-(( Text )CharacterCostValues [i ].GetComponent ( typeof ( Text ) )).text = CharacterCosts [i ].ToString ();
+CharacterCostValues [i ].text = CharacterCosts [i ].ToString ();
 }
 }
 }
@@ -226,7 +225,7 @@ Saver .Save ();
 else {
 {
 CharacterUnlockButton .SetActive ( true );
-(( Text )CharacterUnlockVideoCounter.GetComponent ( typeof ( Text ) )).text = CharacterCosts [VisibleCharacter ].ToString ();
+CharacterUnlockVideoCounter.text = CharacterCosts [VisibleCharacter ].ToString ();
 }
 }
 StopCoroutine ( "RotateCharacterModel" );
@@ -342,10 +341,10 @@ public virtual void  GenerateCharacter ( int  CharacterSlot , int  CharacterInde
 // Any earlier character and face in this slot are destroyed first, so regeneration does not leak
 // objects.
 DestroyCharacter ( CharacterSlot );
-CharParams [CharacterSlot ].Character =  (GameObject )	 UnityEngine.Object.Instantiate(	( GameObject )CharacterPrefabs [CharacterIndex ]);
-CharParams [CharacterSlot ].Anim =(( Animator )CharParams [CharacterSlot ].Character .GetComponent ( typeof ( Animator ) ) );
+CharParams [CharacterSlot ].Character =  Instantiate( CharacterPrefabs [CharacterIndex ] );
+CharParams [CharacterSlot ].Anim =CharParams [CharacterSlot ].Character.GetComponent<Animator>();
 CharParams [CharacterSlot ].Anim .applyRootMotion =false ;
-CharParams [CharacterSlot ].Face =  (GameObject )	 UnityEngine.Object.Instantiate(	( GameObject ) FacePrefab );
+CharParams [CharacterSlot ].Face =  Instantiate( FacePrefab );
 TheHead =CharParams [CharacterSlot ].Character .transform .Find ( "Root_jnt/Hips_jnt/Body_jnt/Spine_jnt/Head_jnt" );
 RunningAnimationHash =Animator .StringToHash ( "Stepping" );
 CharParams [CharacterSlot ].Face .transform .SetParent ( TheHead );
@@ -353,7 +352,7 @@ CharParams [CharacterSlot ].Face .transform .localScale =new  Vector3  (0.3562f 
 CharParams [CharacterSlot ].Face .transform .localEulerAngles =new  Vector3  (180 ,0 ,90 );
 CharParams [CharacterSlot ].Face .transform .localPosition =new  Vector3  (-0.35f ,0 ,0.36f );
 CharParams [CharacterSlot ].Character .transform .Find ( "Root_jnt" ).gameObject.SetActive ( true );
-(( Renderer )CharParams [CharacterSlot ].Face.GetComponent ( typeof ( Renderer ) ) ).sharedMaterial.mainTexture = nDraw.DrawStrToTexture(FaceString);
+CharParams [CharacterSlot ].Face.GetComponent<Renderer>().sharedMaterial.mainTexture = nDraw.DrawStrToTexture(FaceString);
 }
 
 
@@ -371,7 +370,7 @@ public virtual void  AddCurrency ( int  Amount ){
 // The balance never goes below 0. The unclamped Amount is still reported to the score.
 int  Final  =(int )Mathf.Clamp(Saver.GetInt("Currency")+Amount,0 , float.PositiveInfinity);
 Saver .Set ( "Currency" , Final );
-(( Text )TickerCurrency.GetComponent ( typeof ( Text ) )).text = Final.ToString ();
+TickerCurrency.text = Final.ToString ();
 Menus .Score ( "totalDiamonds" , Amount );
 Saver .Save ();
 }
@@ -380,14 +379,14 @@ Saver .Save ();
 public virtual void  AddWeekly ( int  Amount ){
 int  Final  =(int )Mathf.Clamp(Saver.GetInt("WeeklyRewards")+Amount,0 , float.PositiveInfinity);
 Saver .Set ( "WeeklyRewards" , Final );
-(( Text )TickerWeekly.GetComponent ( typeof ( Text ) )).text = Final.ToString ();
+TickerWeekly.text = Final.ToString ();
 }
 
 
 public virtual void  AddCareer ( int  Amount ){
 int  Final  =(int )Mathf.Clamp(Saver.GetInt("CareerRewards")+Amount,0 , float.PositiveInfinity);
 Saver .Set ( "CareerRewards" , Final );
-(( Text )TickerCareer.GetComponent ( typeof ( Text ) )).text = Final.ToString ();
+TickerCareer.text = Final.ToString ();
 }
 
 
@@ -521,8 +520,8 @@ yield return new  WaitForSeconds  (0.2f );
 
 
 public virtual void  CrewStart (){
-CrewMineMessageRect =	( RectTransform )CrewMineMessage .gameObject .GetComponent ( typeof ( RectTransform ) );
-CrewMineMessageRect2 =	( RectTransform )CrewMineMessage2 .gameObject .GetComponent ( typeof ( RectTransform ) );
+CrewMineMessageRect =	CrewMineMessage .gameObject.GetComponent<RectTransform>();
+CrewMineMessageRect2 =	CrewMineMessage2 .gameObject.GetComponent<RectTransform>();
 YourCrew =new  Crew ();
 AddCrewMenus ();
 AddCrewKickButtons ();
@@ -602,8 +601,8 @@ if (i ==YourCrew .IndexYou ){
 yourMemberID =Member .ID ;
 Saver .Set ( "CareerRewards" , Member .Career );
 Saver .Set ( "WeeklyRewards" , Member .Weekly );
-(( Text )TickerWeekly.GetComponent ( typeof ( Text ) )).text = Member.Weekly.ToString ();
-(( Text )TickerCareer.GetComponent ( typeof ( Text ) )).text = Member.Career.ToString ();
+TickerWeekly.text = Member.Weekly.ToString ();
+TickerCareer.text = Member.Career.ToString ();
 }
 }
 if (i ==YourCrew .IndexAdmin ){

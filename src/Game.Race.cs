@@ -24,7 +24,7 @@ public partial class Game : MonoBehaviour
 		}
 		IsGameOver = false;
 		WatchingCharacterVideo = false;
-		((Camera)gameObject.GetComponent(typeof(Camera))).orthographicSize = 2;
+		GetComponent<Camera>().orthographicSize = 2;
 		TouchedYet = false;
 		if (!Menus.MuteMusic)
 		{
@@ -69,7 +69,7 @@ public partial class Game : MonoBehaviour
 		InGameBoxMenu.SetActive(false);
 		InGamePause.SetActive(true);
 		Torso.gameObject.SetActive(false);
-		((Collider)Torso.gameObject.GetComponent(typeof(Collider))).enabled = false;
+		Torso.GetComponent<Collider>().enabled = false;
 		Torso.isKinematic = true;
 		Hammer.gameObject.SetActive(false);
 		FinishIndicatorMenu.SetActive(false);
@@ -138,8 +138,8 @@ public partial class Game : MonoBehaviour
 		CharParams[0].Character.transform.Find("Root_jnt/Hips_jnt/UpperLeg_Left_jnt").transform.localScale = Vector3.zero;
 		CharParams[0].Character.transform.Find("Root_jnt/Hips_jnt/UpperLeg_Right_jnt").transform.localScale = Vector3.zero;
 		FinishIndicatorMenu.SetActive(true);
-		GranScript = (Gran)CharParams[0].Character.gameObject.AddComponent(typeof(Gran));
-		GranScript.animator = (Animator)CharParams[0].Character.gameObject.GetComponent(typeof(Animator));
+		GranScript = CharParams[0].Character.AddComponent<Gran>();
+		GranScript.animator = CharParams[0].Character.GetComponent<Animator>();
 		GranScript.rightHandObj = HandPosition;
 		GranScript.lookObj = Hammer.transform;
 		// The intro pan and record board are skipped on replay, restart and test mode.
@@ -204,7 +204,7 @@ public partial class Game : MonoBehaviour
 		{
 			yield return null;
 		}
-		((Collider)Torso.gameObject.GetComponent(typeof(Collider))).enabled = true;
+		Torso.GetComponent<Collider>().enabled = true;
 		Torso.isKinematic = false;
 		OutOfBoundsing = false;
 		Dropped = true;

@@ -12,7 +12,7 @@ public class Gran : MonoBehaviour
   {
     // Replaces any Animator assigned in the Inspector with the one on this GameObject, so the IK
     // calls below drive this character's own rig.
-    animator = ((Animator)(gameObject.GetComponent(typeof(Animator))));
+    animator = GetComponent<Animator>();
   }
   
   /// <summary>
