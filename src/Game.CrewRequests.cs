@@ -12,7 +12,7 @@ public partial class Game : MonoBehaviour {
 
 	IEnumerator CrewUnfilled() {
 		WWWForm form = new WWWForm();
-		form.AddField("Num", "6");
+		form.AddField("Num", NumberOfJoinableCrews.ToString());
 		WWW www = new WWW("https://evbebex.com/System/" + App.SystemName + "/CrewUnfilled.php", form);
 		yield return www;
 		if (string.IsNullOrEmpty(www.error)) {
