@@ -19,22 +19,22 @@ public partial class Game : MonoBehaviour
             }
             else
             {
-                string[] str = System.Text.RegularExpressions.Regex.Split(CrewStrings[i], ";");
-                if (str.Length >= 9)
+                string[] fields = System.Text.RegularExpressions.Regex.Split(CrewStrings[i], ";");
+                if (fields.Length >= 9)
                 {
                     Crew crew = new Crew();
-                    crew.AdminName = Menus.NUnEscapeURL(str[0]);
-                    crew.Name = Menus.NUnEscapeURL(str[1]);
-                    crew.Members = new CrewMember[int.Parse(str[2])];
-                    crew.Icon = Mathf.Clamp(int.Parse(str[3]), 0, CrewIcons.Length - 1);
-                    crew.Tag = Menus.NUnEscapeURL(str[4]);
-                    crew.Motto = Menus.NUnEscapeURL(str[5]);
-                    crew.ID = int.Parse(str[6]);
-                    if (str[7] == "1")
+                    crew.AdminName = Menus.NUnEscapeURL(fields[0]);
+                    crew.Name = Menus.NUnEscapeURL(fields[1]);
+                    crew.Members = new CrewMember[int.Parse(fields[2])];
+                    crew.Icon = Mathf.Clamp(int.Parse(fields[3]), 0, CrewIcons.Length - 1);
+                    crew.Tag = Menus.NUnEscapeURL(fields[4]);
+                    crew.Motto = Menus.NUnEscapeURL(fields[5]);
+                    crew.ID = int.Parse(fields[6]);
+                    if (fields[7] == "1")
                         crew.IsPrivate = true;
-                    string[] strArray = System.Text.RegularExpressions.Regex.Split(str[8], ",");
-                    crew.Weekly = int.Parse(strArray[0]);
-                    crew.Career = int.Parse(strArray[1]);
+                    string[] scores = System.Text.RegularExpressions.Regex.Split(fields[8], ",");
+                    crew.Weekly = int.Parse(scores[0]);
+                    crew.Career = int.Parse(scores[1]);
                     ParsedUnfilledCrew.Add(crew);
                 }
                 else
@@ -211,14 +211,14 @@ public partial class Game : MonoBehaviour
             if (i < Crews.Count)
             {
                 JoinCrewRows[i].SetActive(true);
-                string str1 = string.Empty;
-                string str2 = string.Empty;
+                string mottoOpen = string.Empty;
+                string mottoClose = string.Empty;
                 if (Crews[i].Motto != string.Empty)
                 {
-                    str1 = " - \"";
-                    str2 = "\"";
+                    mottoOpen = " - \"";
+                    mottoClose = "\"";
                 }
-                JoinCrewTops[i].text = "(" + Crews[i].Tag + ") " + Loc.L("Lord") + " " + Crews[i].AdminName + str1 + Crews[i].Motto + str2;
+                JoinCrewTops[i].text = "(" + Crews[i].Tag + ") " + Loc.L("Lord") + " " + Crews[i].AdminName + mottoOpen + Crews[i].Motto + mottoClose;
                 JoinCrewTops2[i].text = JoinCrewTops[i].text;
                 JoinCrewNames[i].text = Crews[i].Name;
                 JoinCrewCareer[i].text = Crews[i].Career.ToString();
@@ -255,20 +255,20 @@ public partial class Game : MonoBehaviour
         CrewOutMenu.SetActive(false);
         CrewLoadingWheel.SetActive(true);
         string CrewTag = CrewCreateTagInput.text;
-        string str = CrewCreateNameInput.text;
+        string CrewName = CrewCreateNameInput.text;
         int Icon = CrewIconIndex;
         string Motto = CrewCreateMottoInput.text;
         bool isPublic = AreYouSureTogglePublic.isOn;
         if (CrewDebug)
-            print("CrewTag: " + CrewTag + ". Name: " + str + ". Icon: " + Icon + ".");
+            print("CrewTag: " + CrewTag + ". Name: " + CrewName + ". Icon: " + Icon + ".");
         WWWForm Form = new WWWForm();
         Form.AddField("DeviceID", Settings.DeviceID);
         Form.AddField("Tag", CrewTag);
-        Form.AddField("Name", Menus.EscapeURL(str));
+        Form.AddField("Name", Menus.EscapeURL(CrewName));
         Form.AddField("Icon", Icon);
         Form.AddField("Motto", Menus.EscapeURL(Motto));
         Form.AddField("IsPublic", !isPublic ? "0" : "1");
-        string hash = Menus.Hash(Settings.DeviceID + Icon + CrewTag + str + "CREW_CREATE_SALT");
+        string hash = Menus.Hash(Settings.DeviceID + Icon + CrewTag + CrewName + "CREW_CREATE_SALT");
         Form.AddField("scra", hash);
         WWW Call = new WWW("http://evbebex.com/System/" + App.SystemName + "/CrewCreateAndroid.php", Form);
         yield return Call;
@@ -378,7 +378,7 @@ public partial class Game : MonoBehaviour
         CrewMineCareer.text = YourCrew.Career.ToString();
         CrewMineWeekly.text = YourCrew.Weekly.ToString();
         CrewMineProductionValue.text = "+" + (YourCrew.Members.Length * CrewBonusPercentage).ToString("F1") + "%";
-        CrewMineProductionFormula.text = YourCrew.Members.Length + "/20";
+        CrewMineProductionFormula.text = YourCrew.Members.Length + "/" + CrewMembersLimit;
         CrewMineShowMotto();
         for (int index = 0; index < CrewMembersLimit; index++)
         {
@@ -437,9 +437,9 @@ public partial class Game : MonoBehaviour
         yield return null;
         if (CrewMineMessageRect.sizeDelta.x < CrewMineMessageParent.sizeDelta.x - 70)
         {
-            float num = CrewMineMessageParent.sizeDelta.x / 2 - CrewMineMessageRect.sizeDelta.x / 2;
+            float centeredX = CrewMineMessageParent.sizeDelta.x / 2 - CrewMineMessageRect.sizeDelta.x / 2;
             Vector2 anchoredPosition = CrewMineMessageRect.anchoredPosition;
-            anchoredPosition.x = num;
+            anchoredPosition.x = centeredX;
             CrewMineMessageRect.anchoredPosition = anchoredPosition;
             anchoredPosition = CrewMineMessageRect2.anchoredPosition;
             anchoredPosition.x = 9999;
@@ -450,9 +450,9 @@ public partial class Game : MonoBehaviour
             Vector2 anchoredPosition = CrewMineMessageRect.anchoredPosition;
             anchoredPosition.x = 100;
             CrewMineMessageRect.anchoredPosition = anchoredPosition;
-            Vector2 anchoredPosition1 = CrewMineMessageRect2.anchoredPosition;
-            anchoredPosition1.x = CrewMineMessageRect.anchoredPosition.x + CrewMineMessageRect.sizeDelta.x + 70;
-            CrewMineMessageRect2.anchoredPosition = anchoredPosition1;
+            Vector2 secondPosition = CrewMineMessageRect2.anchoredPosition;
+            secondPosition.x = CrewMineMessageRect.anchoredPosition.x + CrewMineMessageRect.sizeDelta.x + 70;
+            CrewMineMessageRect2.anchoredPosition = secondPosition;
             while (true)
             {
                 CrewMineMessageRect.anchoredPosition = new Vector2(CrewMineMessageRect.anchoredPosition.x - 50 * Time.deltaTime * TheCanvas.scaleFactor, CrewMineMessageRect.anchoredPosition.y);
@@ -476,14 +476,14 @@ public partial class Game : MonoBehaviour
 
     public virtual void CrewMineShowMotto()
     {
-        string str1 = string.Empty;
-        string str2 = string.Empty;
+        string mottoOpen = string.Empty;
+        string mottoClose = string.Empty;
         if (YourCrew.Motto != string.Empty)
         {
-            str1 = " - \"";
-            str2 = "\"";
+            mottoOpen = " - \"";
+            mottoClose = "\"";
         }
-        CrewMineMessage.text = "[" + Loc.L("Lord") + "] " + YourCrew.AdminName + str1 + YourCrew.Motto + str2;
+        CrewMineMessage.text = "[" + Loc.L("Lord") + "] " + YourCrew.AdminName + mottoOpen + YourCrew.Motto + mottoClose;
         CrewMineMessage2.text = CrewMineMessage.text;
     }
 
@@ -493,8 +493,8 @@ public partial class Game : MonoBehaviour
         Form.AddField("Message", Menus.EscapeURL(ChatInput.text));
         Form.AddField("DeviceID", Settings.DeviceID);
         Form.AddField("CrewID", Saver.GetInt("CrewID"));
-        string str = Menus.Hash(Settings.DeviceID + Saver.GetInt("CrewID") + "CREW_MESSAGE_SALT");
-        Form.AddField("scra", str);
+        string hash = Menus.Hash(Settings.DeviceID + Saver.GetInt("CrewID") + "CREW_MESSAGE_SALT");
+        Form.AddField("scra", hash);
         ChatInput.text = string.Empty;
         WWW Call = new WWW("http://evbebex.com/System/" + App.SystemName + "/CrewSendMessageAndroid.php", Form);
         yield return Call;
@@ -519,14 +519,14 @@ public partial class Game : MonoBehaviour
 
     public virtual void CrewShowMessages(string Mess)
     {
-        string[] strArray1 = Regex.Split(Mess, ";");
-        for (int index = 0; index < strArray1.Length; ++index)
+        string[] entries = Regex.Split(Mess, ";");
+        for (int index = 0; index < entries.Length; ++index)
         {
-            string[] strArray2 = Regex.Split(strArray1[index], ",");
-            if (strArray2.Length == 2)
+            string[] entry = Regex.Split(entries[index], ",");
+            if (entry.Length == 2)
             {
-                CrewChatPlayers.Add(Menus.NUnEscapeURL(strArray2[0]));
-                CrewChatMessages.Add(Menus.NUnEscapeURL(strArray2[1]));
+                CrewChatPlayers.Add(Menus.NUnEscapeURL(entry[0]));
+                CrewChatMessages.Add(Menus.NUnEscapeURL(entry[1]));
             }
         }
         while (CrewChatMessageObjects.Count < CrewChatPlayers.Count)

@@ -611,18 +611,18 @@ public partial class Game : MonoBehaviour {
 		// For example, 75.456 seconds gives "1:15.46". Minutes are not zero-padded.
 		Seconds = Mathf.Round(Seconds * 100) / 100;
 		int Minutes = (int)Mathf.Floor(Seconds / 60);
-		int Seconds_Floor = (int)Mathf.Floor(Seconds % 60);
-		int Milliseconds = (int)(Mathf.Round(Seconds % 1 * 100));
+		int WholeSeconds = (int)Mathf.Floor(Seconds % 60);
+		int Hundredths = (int)(Mathf.Round(Seconds % 1 * 100));
 		
-		string S = "" + Seconds_Floor;
+		string S = "" + WholeSeconds;
 		
-		if (Seconds_Floor < 10) S = "0" + Seconds_Floor;
+		if (WholeSeconds < 10) S = "0" + WholeSeconds;
 		
-		string M = "" + Milliseconds;
+		string H = "" + Hundredths;
 			
-		if (Milliseconds < 10) M = "0" + Milliseconds;
+		if (Hundredths < 10) H = "0" + Hundredths;
 		
-		return Minutes + ":" + S + "." + M;
+		return Minutes + ":" + S + "." + H;
 	}
 	
 	public virtual void ReturnToMain()
@@ -673,7 +673,7 @@ public partial class Game : MonoBehaviour {
 		
 		Crew.gameObject.SetActive(true);
 		
-		string DeviceID = Ran();
+		string DeviceID = RandomID();
 		string PlayerName = Random.Range(1000, 9999) + "";
 		
 		WWWForm Form = new WWWForm();
@@ -705,9 +705,9 @@ public partial class Game : MonoBehaviour {
 			
 			// If Server doesn't respond in 10 seconds, call it a loss and stop waiting so that the game can continue, because not getting the server time doesn't really matter
 			
-			float Time = 10;
+			float TimeLeft = 10;
 			
-			while (Time > 0)
+			while (TimeLeft > 0)
 			{
 				if (RecievedServerTime)
 				{
@@ -715,7 +715,7 @@ public partial class Game : MonoBehaviour {
 				}
 				
 				yield return new WaitForSeconds(UpdatesPerSecond);
-				Time -= UpdatesPerSecond;
+				TimeLeft -= UpdatesPerSecond;
 			}
 			
 			// Clearing the flag after a timeout lets the next match try to get the server time
@@ -725,12 +725,12 @@ public partial class Game : MonoBehaviour {
 		}
 	}
 	
-	public virtual string Ran()
+	public virtual string RandomID()
 	{
 		return System.Guid.NewGuid().ToString("N");
 	}
 	
-	public virtual string Ran2()
+	public virtual string RandomSalt()
 	{
 		return Random.Range(100000, 999999) + "";
 	}
@@ -880,7 +880,7 @@ public partial class Game : MonoBehaviour {
 		Form.AddField("TrackName", Saver.Get("TrackName" + VisibleSlot));
 		Form.AddField("TrackData", Saver.Get("TrackData" + VisibleSlot));
 		
-		string Salt = Ran2();
+		string Salt = RandomSalt();
 		
 		// The check value hashes the summed lengths of these strings times 8, together with the
 		// random salt sent as "tuo".
