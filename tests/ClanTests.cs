@@ -35,7 +35,7 @@ public class ClanTests : GameTest
 		Run("press MainTeam");
 	}
 
-	// Job 11 (issue 6): open clans listed; create (name/tag rules, icon, privacy, motto); search by invite code and join; the lord kicks.
+	// Open clans listed; create (name/tag rules, icon, privacy, motto); search by invite code and join; the lord kicks.
 	[Fact]
 	public void ClansOutside()
 	{
@@ -120,7 +120,7 @@ public class ClanTests : GameTest
 		Assert.Equal(0, Saver.GetInt("CrewID"));
 	}
 
-	// Job 12 (issue 6): chat sent and read by the other member, weekly and career boards with the countdown, invites, leave (confirmed), motto and privacy.
+	// Chat sent and read by the other member, weekly and career boards with the countdown, invites, leave (confirmed), motto and privacy.
 	[Fact]
 	public void ClansInside()
 	{
@@ -201,7 +201,7 @@ public class ClanTests : GameTest
 		Assert.True(Find<Toggle>("CrewMottoPrivacy").isOn);
 	}
 
-	// Job 14 (fullClan): 19 other players join; the lord's next check reports the achievement and shows 20/20; a 21st player is told the clan is full.
+	// The fullClan achievement: 19 other players join; the lord's next check reports the achievement and shows 20/20; a 21st player is told the clan is full.
 	[Fact]
 	public void FullClan()
 	{
@@ -228,7 +228,7 @@ public class ClanTests : GameTest
 		Assert.True(Shown("CrewJoinMenu"));
 	}
 
-	// Issue 3: ParseYourCrew on a good record (sorted members, remapped indices, clamps, flags, saved values) and on short ones; ParseUnfilled.
+	// ParseYourCrew on a good record (sorted members, remapped indices, clamps, flags, saved values) and on short ones; ParseUnfilled.
 	[Fact]
 	public void ParseRecords()
 	{
@@ -257,7 +257,7 @@ public class ClanTests : GameTest
 		Assert.False(Game.ParseUnfilled("Bob;Open Hill;3"));
 	}
 
-	// Issue 3: the create form's name and tag rules as the player types (filter, spaces, lengths, tag cut and upper-cased, what unlocks).
+	// The create form's name and tag rules as the player types (filter, spaces, lengths, tag cut and upper-cased, what unlocks).
 	[Fact]
 	public void CreateFormRules()
 	{

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
 
-// Job 15 and 16: Gran on its own objects, and the app catalogue.
+// Gran on its own objects, and the app catalogue.
 public class ComponentTests : IDisposable
 {
 	public ComponentTests()
@@ -23,7 +23,7 @@ public class ComponentTests : IDisposable
 		return g;
 	}
 
-	// Job 15, Gran: after a frame both hands' IK goals are at the hand object and the gaze 2 units before the look object.
+	// Gran: after a frame both hands' IK goals are at the hand object and the gaze 2 units before the look object.
 	[Fact]
 	public void GranHoldsHandsAndGaze()
 	{
@@ -46,7 +46,7 @@ public class ComponentTests : IDisposable
 		Assert.Equal(1f, anim.LookAtWeight);
 	}
 
-	// Job 16: the non-pro catalogue (identity, five diamond packs and the doubler); the pro build has none.
+	// The non-pro catalogue (identity, five diamond packs and the doubler); the pro build has none.
 	[Fact]
 	public void AppCatalogue()
 	{
@@ -71,7 +71,7 @@ public class ComponentTests : IDisposable
 	}
 }
 
-// Job 15 on the built scene: the scene's own components.
+// On the built scene: the scene's own components.
 public class SceneComponentTests : GameTest
 {
 	// BallReflection mirrors the torso's height below the floor (clamped); the torso's BallCollision runs on tagged hits.

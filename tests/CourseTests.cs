@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs 3-7: course slots, the builder, slot info and upload, playing a course and finishing it.
+// Course slots, the builder, slot info and upload, playing a course and finishing it.
 public class CourseTests : GameTest
 {
 	// A course whose finish lies 4 below its start: the racer drops onto it.
@@ -71,7 +71,7 @@ public class CourseTests : GameTest
 		Until(() => Shown("IntroMenu"));
 	}
 
-	// Job 3: five slots listed, a locked slot offers the shop, diamonds unlock it, a pressed slot opens by its number.
+	// Five slots listed, a locked slot offers the shop, diamonds unlock it, a pressed slot opens by its number.
 	[Fact]
 	public void SlotsListUnlockAndOpen()
 	{
@@ -105,7 +105,7 @@ public class CourseTests : GameTest
 		Assert.False(Shown("SlotsMenu"));
 	}
 
-	// Job 4: add a piece, select it by a tap (it flashes), drag, two-finger rotate and scale, delete, confirm; pan and pinch.
+	// Add a piece, select it by a tap (it flashes), drag, two-finger rotate and scale, delete, confirm; pan and pinch.
 	[Fact]
 	public void BuilderEditsPiecesAndCamera()
 	{
@@ -178,7 +178,7 @@ public class CourseTests : GameTest
 		Assert.Equal(2, cam.orthographicSize);
 	}
 
-	// Job 4 save rules and the save format: too close gives the popup and no save; apart saves, reopening loads the same pieces.
+	// Save rules and the save format: too close gives the popup and no save; apart saves, reopening loads the same pieces.
 	[Fact]
 	public void BuilderSavesAndReloadsTheSamePieces()
 	{
@@ -231,7 +231,7 @@ public class CourseTests : GameTest
 		Assert.Equal(data, Saver.Get("TrackData0"));
 	}
 
-	// Job 5 and issue 6: rename, delete asked by a popup, test play clears the course, upload gives a code another device plays.
+	// Rename, delete asked by a popup, test play clears the course, upload gives a code another device plays.
 	[Fact]
 	public void SlotInfoRenameTestUploadDelete()
 	{
@@ -277,7 +277,7 @@ public class CourseTests : GameTest
 		Assert.EndsWith("BY</size> Alice", Text("IntroTrackCreatorName"));
 	}
 
-	// Job 6: at random, the intro with its record board, the drop, the hammer on the joystick, the timer, pause, out of bounds.
+	// At random, the intro with its record board, the drop, the hammer on the joystick, the timer, pause, out of bounds.
 	[Fact]
 	public void PlayAtRandom()
 	{
@@ -324,7 +324,7 @@ public class CourseTests : GameTest
 		Until(() => Shown("MainMenu"), 100);
 	}
 
-	// Job 7 and issues 6/7: finish straight below the start by share code: place, payout, board, time reported; retry, exit, video; what each path reports.
+	// Finish straight below the start by share code: place, payout, board, time reported; retry, exit, video; what each path reports.
 	[Fact]
 	public void FinishPaysAndRecords()
 	{
@@ -387,7 +387,7 @@ public class CourseTests : GameTest
 		Assert.False(Social.ReportedProgress.ContainsKey("YOUR_ACHIEVEMENT_ID_SOCIAL"));
 	}
 
-	// Issue 3: SecondsToBreakdown gives minutes, two-digit seconds and rounded hundredths.
+	// SecondsToBreakdown gives minutes, two-digit seconds and rounded hundredths.
 	[Fact]
 	public void SecondsToBreakdown()
 	{

@@ -11,7 +11,7 @@ public class MenuTests : GameTest
 	static string Help => "/" + App.EvbebexURL + "/support/";
 	const string Play = "https://play.google.com/store/apps/details?id=";
 
-	// Job 1, issue 4: the main menu; the first run asks the name (an empty one is refused), then tutorial 7; the name is kept.
+	// The main menu; the first run asks the name (an empty one is refused), then tutorial 7; the name is kept.
 	[Fact]
 	public void FirstStartAsksNameThenTutorial()
 	{
@@ -31,7 +31,7 @@ public class MenuTests : GameTest
 		Assert.Equal("Alce 9", Saver.Get("PlayerName"));
 	}
 
-	// Issue 5: saved values survive a new start of the app on the same device: no name asked, handedness kept.
+	// Saved values survive a new start of the app on the same device: no name asked, handedness kept.
 	[Fact]
 	public void SavedValuesSurviveNewStart()
 	{
@@ -49,7 +49,7 @@ public class MenuTests : GameTest
 		Assert.Equal(code, Text("SettingsFriendCode"));
 	}
 
-	// Job 2: the handedness label and, in play, the joystick side; the friend code; the help link.
+	// The handedness label and, in play, the joystick side; the friend code; the help link.
 	[Fact]
 	public void SettingsHandednessFriendCodeHelp()
 	{
@@ -79,7 +79,7 @@ public class MenuTests : GameTest
 		Assert.Equal(0, Menus.GameMode);
 	}
 
-	// Job 8: owned or cost, unlock refused without diamonds (the popup leads to the shop), then bought, saved, bonus shown.
+	// Owned or cost, unlock refused without diamonds (the popup leads to the shop), then bought, saved, bonus shown.
 	[Fact]
 	public void CharactersUnlockWithDiamonds()
 	{
@@ -114,7 +114,7 @@ public class MenuTests : GameTest
 		Assert.Equal("+5%", Text("CharacterRecoveryValue"));
 	}
 
-	// Job 9, issue 5: a finger stroke in the drawing is saved, comes back the same from its string, and paints the face after a new start.
+	// A finger stroke in the drawing is saved, comes back the same from its string, and paints the face after a new start.
 	[Fact]
 	public void FaceDrawnSavedAndWorn()
 	{
@@ -140,7 +140,7 @@ public class MenuTests : GameTest
 		Assert.Equal(Color.white, tex.GetPixel(58, 5));
 	}
 
-	// Jobs 10 and 14: prices and amounts; unpaid stays unpaid; a paid pack adds the tuned diamonds and reports them; restore; the reward rows.
+	// Prices and amounts; unpaid stays unpaid; a paid pack adds the tuned diamonds and reports them; restore; the reward rows.
 	[Fact]
 	public void ShopPurchasesRestoreAndRewards()
 	{
@@ -188,7 +188,7 @@ public class MenuTests : GameTest
 		Assert.DoesNotContain(new[] { "StoreRowRate", "StoreRowFacebook", "StoreRowTwitter" }, Shown);
 	}
 
-	// Job 13: the profile's game-services screens, sound toggles, name, help and more-apps links.
+	// The profile's game-services screens, sound toggles, name, help and more-apps links.
 	[Fact]
 	public void ProfileButtons()
 	{
