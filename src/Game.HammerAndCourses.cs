@@ -91,9 +91,6 @@ public partial class Game : MonoBehaviour {
 		
 		InGameWorldHammerFollow.AddForce((HammerDummy.position - InGameWorldHammerFollow.position) * 20, ForceMode.Impulse);
 		
-		Vector3 TorsoGravity = (Physics.gravity * -1) * Torso.mass * Time.fixedDeltaTime;
-		Vector3 TorsoGravityClamped = Vector3.ClampMagnitude(TorsoGravity, 9999 * Time.fixedDeltaTime);
-		
 		Vector3 PlayerImpulse = new Vector3(Hammer.position.x, Hammer.position.y, 0) - Dest;
 		
 		// Calculate the delta of each Touch and make sure there aren't any quick movements made (aka leave across the screen and trick the game)
@@ -125,12 +122,6 @@ public partial class Game : MonoBehaviour {
 				TargetPos = Torso.position;
 				TargetPos.z = 0;
 			}
-			
-			Vector3 D = Hammer.position - Torso.position;
-			D.z = 0;
-			
-			Vector3 D2 = Hammer.position - HammerDummy.position;
-			D2.z = 0;
 			
 			// The torso is pushed only when the player's vertical swing agrees in sign with Imp,
 			// so a swing against the contact direction adds nothing.
