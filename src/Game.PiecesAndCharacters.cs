@@ -16,7 +16,7 @@ public partial class Game : MonoBehaviour{
 	bool  check  = true ;
 	while (check ){
 	check =false ;
-	{int  objectIndex = 0 ;while (objectIndex <BuildTrackCreatedObjects .Count ){int  i =objectIndex ;objectIndex ++;
+	{for (int i = 0; i < BuildTrackCreatedObjects.Count; i++){
 	{
 	if (BuildTrackCreatedObjects [i ].Obj .layer ==12 ||BuildTrackCreatedObjects [i ].Obj .layer ==13 ){
 	{foreach (Transform  pi in DraggingObject .transform ){
@@ -28,12 +28,12 @@ public partial class Game : MonoBehaviour{
 	// down. If it keeps overlapping, this loop does not end.
 	if (BuildLimit -transform .position .y >20 ){
 	{
-	Vector3  raisedPosition =DraggingObject .transform.position; raisedPosition.y =DraggingObject.transform.position.y +5;DraggingObject.transform.position =raisedPosition;;
+	Vector3  raisedPosition =DraggingObject .transform.position; raisedPosition.y =DraggingObject.transform.position.y +5;DraggingObject.transform.position =raisedPosition;
 	}
 	}
 	else {
 	{
-	Vector3  loweredPosition =DraggingObject .transform.position; loweredPosition.y =DraggingObject.transform.position.y-5;DraggingObject.transform.position =loweredPosition;;
+	Vector3  loweredPosition =DraggingObject .transform.position; loweredPosition.y =DraggingObject.transform.position.y-5;DraggingObject.transform.position =loweredPosition;
 	}
 	}
 	// This exits only the child scan. check stays true, so the whole list is scanned again from
@@ -81,7 +81,7 @@ if (!pieceCollider ){
 {
 // Each new piece's first collider-less child is pushed 10 units further in z per object created,
 // so pieces sit at separate depths.
-Vector3  piecePosition =Piece .gameObject .transform .position; piecePosition .z =Piece .gameObject .transform .position .z +10 *ObjectsCreated ;Piece .gameObject .transform .position =piecePosition;;
+Vector3  piecePosition =Piece .gameObject .transform .position; piecePosition .z =Piece .gameObject .transform .position .z +10 *ObjectsCreated ;Piece .gameObject .transform .position =piecePosition;
 Hit =Piece .gameObject;
 }
 break ;
@@ -107,7 +107,7 @@ return  Obj ;
 /// index-aligned. Adding the same object twice is ignored.
 /// </summary>
 public virtual void  AddBuildTrackWarningObjects ( GameObject  Obj ){
-{int  warningIndex = 0 ;while (warningIndex <BuildTrackWarningObjects .Count ){int  i =warningIndex ;warningIndex ++;
+{for (int i = 0; i < BuildTrackWarningObjects.Count; i++){
 {
 if (BuildTrackWarningObjects [i ]==Obj ){
 return ;
@@ -125,7 +125,7 @@ Obj.GetComponent<Renderer>().material.color =Color .red ;
 
 
 public virtual void  RemoveBuildTrackWarningObjects ( GameObject  Obj ){
-{int  warningIndex = 0 ;while (warningIndex <BuildTrackWarningObjects .Count ){int  i =warningIndex ;warningIndex ++;
+{for (int i = 0; i < BuildTrackWarningObjects.Count; i++){
 {
 if (BuildTrackWarningObjects [i ]==Obj ){
 Obj.GetComponent<Renderer>().material =BuildTrackWarningMaterials [i ];
@@ -143,7 +143,7 @@ break ;
 /// Restores every original material before clearing both lists together.
 /// </summary>
 public virtual void  RemoveAllBuildTrackWarningObjects (){
-{int  warningIndex = 0 ;while (warningIndex <BuildTrackWarningObjects .Count ){int  i =warningIndex ;warningIndex ++;
+{for (int i = 0; i < BuildTrackWarningObjects.Count; i++){
 {
 BuildTrackWarningObjects [i ].GetComponent<Renderer>().material =BuildTrackWarningMaterials [i ];
 }
@@ -158,7 +158,7 @@ BuildTrackWarningMaterials .Clear ();
 /// Ten toggles at 0.1 s take about 1 s, and the even count leaves the object in its starting state.
 /// </summary>
 public virtual IEnumerator  FlashIntersectedBuildings ( GameObject  Obj ){
-{int  flashCount = 0 ;while (flashCount <10 ){flashCount ++;
+{for (int flashCount = 0; flashCount < 10; flashCount++){
 {
 Obj .SetActive (!Obj .activeSelf );
 yield return new  WaitForSeconds  (0.1f ); 
@@ -176,9 +176,9 @@ public virtual IEnumerator  MoveCameraToPiece ( Vector3  Target ){
 float  f  = 0 ;
 while (f <1){
 {
-Vector3  cameraPositionX =transform.position; cameraPositionX.x =Mathf.Lerp(transform.position.x,Target.x,f);transform.position =cameraPositionX;;
+Vector3  cameraPositionX =transform.position; cameraPositionX.x =Mathf.Lerp(transform.position.x,Target.x,f);transform.position =cameraPositionX;
 {
-Vector3  cameraPositionZ =transform.position; cameraPositionZ.z =Mathf.Lerp(transform.position.z,Target.z,f);transform.position =cameraPositionZ;;
+Vector3  cameraPositionZ =transform.position; cameraPositionZ.z =Mathf.Lerp(transform.position.z,Target.z,f);transform.position =cameraPositionZ;
 yield return null ;
 f +=Time .deltaTime ;
 }
@@ -199,7 +199,7 @@ nDraw .DrawPreviewMaterial =CharParams [0 ].Face.GetComponent<Renderer>().shared
 CharParams [0 ].Character .transform .localPosition =new  Vector3  (349 ,-271 ,-58.6f );
 CharParams [0 ].Character .transform .localScale =Vector3 .one *129 ;
 CharacterRecoveryValue.text = "+" + Mathf.Round((CharacterBonus()-1)*100).ToString() + "%";
-{int  characterIndex = 0 ;while (characterIndex <CharacterPrefabs .Length ){int  i =characterIndex ;characterIndex ++;
+{for (int i = 0; i < CharacterPrefabs.Length; i++){
 {
 CharacterCostValues [i ].transform .parent .gameObject.SetActive ( false );
 CharacterButtons [i ].interactable =true ;
@@ -273,7 +273,7 @@ return 100 +i *100 ;
 
 public virtual int  CharactersUnlocked (){
 int  c  = 0 ;
-{int  characterIndex = 0 ;while (characterIndex <CharacterPrefabs .Length ){int  i =characterIndex ;characterIndex ++;
+{for (int i = 0; i < CharacterPrefabs.Length; i++){
 {
 if (CharacterOwned ( i )){
 c ++;
@@ -292,7 +292,7 @@ public virtual IEnumerator  FlashUpgrade ( Image  Im ){
 float  Count  = 0 ;
 while (true ){
 {
-Color  flashColor =Im.color; flashColor.a =Mathf.Abs(Mathf.Sin(Count));Im.color =flashColor;;
+Color  flashColor =Im.color; flashColor.a =Mathf.Abs(Mathf.Sin(Count));Im.color =flashColor;
 Count +=Time .deltaTime *5 ;
 yield return null ;
 }
@@ -458,61 +458,61 @@ AddCurrency ( 20 );
 public virtual IEnumerator  FlashAchievementButton ( Button  TheButton ) {
 if (TheButton .interactable ){
 {
-Color buttonColor  =TheButton.image.color;buttonColor.a=0.5f;TheButton.image.color=buttonColor;;
+Color buttonColor  =TheButton.image.color;buttonColor.a=0.5f;TheButton.image.color=buttonColor;
 yield return new  WaitForSeconds  (0.2f ); 
 }
 }
 if (TheButton .interactable ){
 {
-Color buttonColor  =TheButton.image.color;buttonColor.a=1;TheButton.image.color=buttonColor;;
+Color buttonColor  =TheButton.image.color;buttonColor.a=1;TheButton.image.color=buttonColor;
 yield return new  WaitForSeconds  (0.2f ); 
 }
 }
 if (TheButton .interactable ){
 {
-Color buttonColor  =TheButton.image.color;buttonColor.a=0.5f;TheButton.image.color=buttonColor;;
+Color buttonColor  =TheButton.image.color;buttonColor.a=0.5f;TheButton.image.color=buttonColor;
 yield return new  WaitForSeconds  (0.2f ); 
 }
 }
 if (TheButton .interactable ){
 {
-Color buttonColor  =TheButton.image.color;buttonColor.a=1;TheButton.image.color=buttonColor;;
+Color buttonColor  =TheButton.image.color;buttonColor.a=1;TheButton.image.color=buttonColor;
 yield return new  WaitForSeconds  (0.2f ); 
 }
 }
 if (TheButton .interactable ){
 {
-Color buttonColor  =TheButton.image.color;buttonColor.a=0.5f;TheButton.image.color=buttonColor;;
+Color buttonColor  =TheButton.image.color;buttonColor.a=0.5f;TheButton.image.color=buttonColor;
 yield return new  WaitForSeconds  (0.2f ); 
 }
 }
 if (TheButton .interactable ){
 {
-Color buttonColor  =TheButton.image.color;buttonColor.a=1;TheButton.image.color=buttonColor;;
+Color buttonColor  =TheButton.image.color;buttonColor.a=1;TheButton.image.color=buttonColor;
 yield return new  WaitForSeconds  (0.2f ); 
 }
 }
 if (TheButton .interactable ){
 {
-Color buttonColor  =TheButton.image.color;buttonColor.a=0.5f;TheButton.image.color=buttonColor;;
+Color buttonColor  =TheButton.image.color;buttonColor.a=0.5f;TheButton.image.color=buttonColor;
 yield return new  WaitForSeconds  (0.2f ); 
 }
 }
 if (TheButton .interactable ){
 {
-Color buttonColor  =TheButton.image.color;buttonColor.a=1;TheButton.image.color=buttonColor;;
+Color buttonColor  =TheButton.image.color;buttonColor.a=1;TheButton.image.color=buttonColor;
 yield return new  WaitForSeconds  (0.2f ); 
 }
 }
 if (TheButton .interactable ){
 {
-Color buttonColor  =TheButton.image.color;buttonColor.a=0.5f;TheButton.image.color=buttonColor;;
+Color buttonColor  =TheButton.image.color;buttonColor.a=0.5f;TheButton.image.color=buttonColor;
 yield return new  WaitForSeconds  (0.2f ); 
 }
 }
 if (TheButton .interactable ){
 {
-Color buttonColor  =TheButton.image.color;buttonColor.a=1;TheButton.image.color=buttonColor;;
+Color buttonColor  =TheButton.image.color;buttonColor.a=1;TheButton.image.color=buttonColor;
 yield return new  WaitForSeconds  (0.2f ); 
 }
 }
@@ -566,11 +566,11 @@ string [] Members  =Regex .Split ( Items [4 ] , "\\^" );
 YourCrew .Career =0 ;
 YourCrew .Weekly =0 ;
 List < CrewMember > SortMe  =new  List  < CrewMember > ();
-{int  memberIndex = 0 ;while (memberIndex <Members .Length ){int  i =memberIndex ;memberIndex ++;
+{for (int i = 0; i < Members.Length; i++){
 {
 string [] Info  =Regex .Split ( Members [i ] , "," );
 CrewMember  Member  =new  CrewMember ();
-{int  fieldIndex = 0 ;while (fieldIndex <Info .Length ){int  i2 =fieldIndex ;fieldIndex ++;
+{for (int i2 = 0; i2 < Info.Length; i2++){
 {
 if (i2 ==0 ){
 Member .ID =int . Parse ( Info [i2 ]);
@@ -621,7 +621,7 @@ YourCrew .Weekly =YourCrew.Weekly+Member .Weekly ;
 // last match wins.
 SortMe .Sort (CrewSortMembers );
 YourCrew .Members = new CrewMember [SortMe .Count ];
-{int  sortedIndex = 0 ;while (sortedIndex <SortMe .Count ){int  i =sortedIndex ;sortedIndex ++;
+{for (int i = 0; i < SortMe.Count; i++){
 {
 YourCrew .Members [i ]=new  CrewMember ();
 YourCrew .Members [i ].ID =SortMe [i ].ID ;
