@@ -495,14 +495,14 @@ public partial class Game : MonoBehaviour {
 				                                                         ScreenCoords,
 				                                                         UICam, out SSP);
 				
-				float Xx = Menus.MainCanvas.transform.TransformPoint (SSP).x;
+				float WorldX = Menus.MainCanvas.transform.TransformPoint (SSP).x;
 				Vector3 pos = FinishIndicator.position;
-				pos.x = Xx;
+				pos.x = WorldX;
 				FinishIndicator.position = pos;
 				
-				float Yy = Menus.MainCanvas.transform.TransformPoint (SSP).y;
+				float WorldY = Menus.MainCanvas.transform.TransformPoint (SSP).y;
 				Vector3 pos2 = FinishIndicator.position;
-				pos2.y = Yy;
+				pos2.y = WorldY;
 				FinishIndicator.position = pos2;
 			} else {
 				FinishIndicator.gameObject.SetActive (false);
@@ -541,14 +541,14 @@ public partial class Game : MonoBehaviour {
 				                                                        ScreenCoords,
 				                                                        UICam, out SSP);
 				
-				float Xx = Menus.MainCanvas.transform.TransformPoint (SSP).x;
+				float WorldX = Menus.MainCanvas.transform.TransformPoint (SSP).x;
 				Vector3 pos = StartIndicator.position;
-				pos.x = Xx;
+				pos.x = WorldX;
 				StartIndicator.position = pos;
 				
-				float Yy = Menus.MainCanvas.transform.TransformPoint (SSP).y;
+				float WorldY = Menus.MainCanvas.transform.TransformPoint (SSP).y;
 				Vector3 pos2 = StartIndicator.position;
-				pos2.y = Yy;
+				pos2.y = WorldY;
 				StartIndicator.position = pos2;
 			}
 		}
