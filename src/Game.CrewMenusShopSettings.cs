@@ -205,7 +205,7 @@ public partial class Game: MonoBehaviour
 	{
 		// Creating also needs enough Cash, which can change at any time, so CrewTick re-runs this
 		// check.
-		if(CrewNameApproved == true && CrewTagApproved == true && Saver.GetSuper("Cash") >= CrewPietyRequirement) CrewCreateButton.interactable = true;
+		if(CrewNameApproved == true && CrewTagApproved == true && Saver.GetInt("Cash") >= CrewPietyRequirement) CrewCreateButton.interactable = true;
 		else CrewCreateButton.interactable = false;
 	}
 	/// <summary>

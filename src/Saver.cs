@@ -38,8 +38,4 @@ public static class Saver {
 	public static void Save () {
 		PlayerPrefs.Save();
 	}
-
-	public static int GetSuper (string Key) {
-		return GetInt(Key);
-	}
 }
