@@ -89,30 +89,30 @@ public partial class Game : MonoBehaviour
 			}
 		} else if (Menu.Begins("GameOver")) {
 			if (Name == "GameOverRateApprove") {
-				var J = new WWWForm();
-				J.AddField("DeviceID",Settings.DeviceID);
-				J.AddField("TrackID",ActiveTrackID.ToString());
+				var Form = new WWWForm();
+				Form.AddField("DeviceID",Settings.DeviceID);
+				Form.AddField("TrackID",ActiveTrackID.ToString());
 				// The rating codes are "1" for approve, "2" for disapprove and "3" for report. The
 				// request is started without waiting for its result, and the payout panel opens
 				// straight away.
-				J.AddField("Rating","1");
-				var w = new WWW("http://evbebex.example/System/" + App.SystemName + "/TrackEvaluate.php",J);
+				Form.AddField("Rating","1");
+				new WWW("http://evbebex.example/System/" + App.SystemName + "/TrackEvaluate.php",Form);
 				GameOverPayoutMenu.SetActive(true);
 				GameOverRateMenu.SetActive(false);
 			} else if (Name == "GameOverRateDisapprove") {
-				var J = new WWWForm();
-				J.AddField("DeviceID",Settings.DeviceID);
-				J.AddField("TrackID",ActiveTrackID.ToString());
-				J.AddField("Rating","2");
-				var w = new WWW("http://evbebex.example/System/" + App.SystemName + "/TrackEvaluate.php",J);
+				var Form = new WWWForm();
+				Form.AddField("DeviceID",Settings.DeviceID);
+				Form.AddField("TrackID",ActiveTrackID.ToString());
+				Form.AddField("Rating","2");
+				new WWW("http://evbebex.example/System/" + App.SystemName + "/TrackEvaluate.php",Form);
 				GameOverPayoutMenu.SetActive(true);
 				GameOverRateMenu.SetActive(false);
 			} else if (Name == "GameOverRateReport") {
-				var J = new WWWForm();
-				J.AddField("DeviceID",Settings.DeviceID);
-				J.AddField("TrackID",ActiveTrackID.ToString());
-				J.AddField("Rating","3");
-				var w = new WWW("http://evbebex.example/System/" + App.SystemName + "/TrackEvaluate.php",J);
+				var Form = new WWWForm();
+				Form.AddField("DeviceID",Settings.DeviceID);
+				Form.AddField("TrackID",ActiveTrackID.ToString());
+				Form.AddField("Rating","3");
+				new WWW("http://evbebex.example/System/" + App.SystemName + "/TrackEvaluate.php",Form);
 				GameOverPayoutMenu.SetActive(true);
 				GameOverRateMenu.SetActive(false);
 			} else if (Name == "GameOverRetry") {
